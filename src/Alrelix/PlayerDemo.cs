@@ -1,0 +1,292 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Alrelix;
+
+namespace Alrelix
+{
+    /// <summary>
+    /// Editor mode records a run along a path and picks evenly spaced dots for each level segment.
+    /// Play mode loads those dots and shows the trail up to the current level.
+    /// </summary>
+    public class PlayerDemo : MonoBehaviour
+    {
+        /// <summary>
+        /// Coordinates are stored as strings; Load converts them back with Convert.ToSingle.
+        /// </summary>
+        [Serializable]
+        public struct Point
+        {
+            public string x;
+            public string y;
+        }
+
+        public bool       isEditorMode;
+        public GameObject m_Point;
+
+        public Transform[] m_Levels;
+
+        private double m_PreviousDistance;
+
+        private double m_Distance;
+
+        private Vector3 p;
+
+        private List<Vector2> m_List;
+
+        private List<Vector2> m_AllPoints;
+
+        private int index = 1;
+
+        private float k;
+
+        /// <summary>
+        /// Target spacing between dots in world units. A segment 7.5 units long gets round(7.5 /
+        /// 0.75) = 10 slots.
+        /// </summary>
+        public double value = 0.75;
+
+        private double t1;
+        private double t2;
+        private int    LeftIndex;
+        private int    RightIntex;
+        private int    count;
+
+        private TextAsset       m_TextAsset;
+        List<Point>             pointsList;
+        List<int>               countList;
+
+        public Transform       parent;
+
+        private GameObject obj;
+
+        private void Awake()
+        {
+            if(isEditorMode)
+            {
+                m_List      = new List<Vector2>();
+                m_AllPoints = new List<Vector2>();
+                countList   = new List<int>();
+                transform.position = m_Levels[(index - 1)].position;
+                // Seeding p with the start position stops the first frame from adding a jump to
+                // m_Distance.
+                p                  = transform.position;
+                transform.FollowPath("First",1,FollowType.Once,FollowDirection.Forward).Log(true);
+            }
+            else
+            {
+                gameObject.GetComponent<SpriteRenderer>().enabled = false;
+                Load();
+            }
+        }
+
+        private double Distance(Vector2 a, Vector2 b)
+        {
+            return Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
+        }
+
+        private void Update()
+        {
+            if (isEditorMode)
+            {
+                m_Distance += Distance(transform.position, p);
+                p          =  transform.position;
+                m_AllPoints.Add(transform.position);
+                if (index < m_Levels.Length)
+                {
+                    t1 = Distance(transform.position, m_Levels[index].position);
+                }
+
+                // A segment ends one frame past the closest approach to the next level: within 0.3
+                // of it, with the distance growing again. t2 holds the previous frame's distance.
+                if (t1 < .3 && t1 > t2)
+                {
+                    k = Mathf.RoundToInt((float) (m_Distance / value));
+                    if (k > 8)
+                    {
+                        k--;
+                    }
+                    // Frames between neighbouring dots. k is a float, so this division is not
+                    // truncated before rounding.
+                    count = Mathf.RoundToInt(m_AllPoints.Count / k);
+                    // The two slots at the level markers get no dot. countList keeps each
+                    // segment's dot count in the same order as m_List.
+                    k     -= 2;
+                    countList.Add((int)k);
+
+                    List<int> t = new List<int>();
+                    Debug.Log(k);
+                    // With an even k, dots straddle the middle frame, half a step either side. For
+                    // 200 frames, k = 8 and count = 20, the indices are 30, 50, 70, 90, 110, 130,
+                    // 150 and 170.
+                    if (k % 2 == 0)
+                    {
+                        LeftIndex  = m_AllPoints.Count / 2 - count / 2;
+                        RightIntex = m_AllPoints.Count / 2 + count / 2;
+                        for (int i = 0; i < k / 2; i++)
+                        {
+                            t.Add(LeftIndex);
+                            LeftIndex -= count;
+                        }
+
+                        // Reversing keeps the left-hand indices ascending, so the dots are saved
+                        // in path order.
+                        t.Reverse();
+
+                        for (int i = 0; i < k / 2; i++)
+                        {
+                            t.Add(RightIntex);
+                            RightIntex += count;
+                        }
+
+                        for (int i = 0; i < t.Count; i++)
+                        {
+                            m_List.Add(m_AllPoints[t[i]]);
+                            Instantiate(m_Point, m_AllPoints[t[i]], Quaternion.identity);
+                        }
+                    }
+                    else
+                    {
+                        // With an odd k, one dot sits on the middle frame. Because k is a float, k
+                        // / 2 is not truncated, so for k = 7 each loop runs 3 times, giving 7
+                        // dots.
+                        LeftIndex = m_AllPoints.Count / 2;
+                        t.Add(LeftIndex);
+                        RightIntex = LeftIndex + count;
+                        LeftIndex  -= count;
+                        for (int i = 1; i < k / 2; i++)
+                        {
+                            t.Add(LeftIndex);
+                            LeftIndex -= count;
+                        }
+
+                        t.Reverse();
+                        for (int i = 1; i < k / 2; i++)
+                        {
+                            t.Add(RightIntex);
+                            RightIntex += count;
+                        }
+
+                        for (int i = 0; i < t.Count; i++)
+                        {
+                            m_List.Add(m_AllPoints[t[i]]);
+                            Instantiate(m_Point, m_AllPoints[t[i]], Quaternion.identity);
+                        }
+                    }
+
+                    index++;
+                    m_Distance  = 0;
+                    m_AllPoints = new List<Vector2>();
+                }
+
+                t2 = t1;
+            }
+        }
+
+        private void OnGUI()
+        {
+            if (isEditorMode) 
+            {
+                if (GUI.Button(new Rect(40, 40, 100, 100), "Save"))
+                {
+                    Save();
+                }
+            } 
+        }
+
+        private void Load()
+        {
+            m_TextAsset = (TextAsset) Resources.Load("Points", typeof(TextAsset)) as TextAsset;
+            if (m_TextAsset == null)
+            {
+                Debug.LogWarning("No file \"Sweets\" found");
+                return;
+            }
+            pointsList = JsonMapper.ToObject<List<Point>>(m_TextAsset.text);
+            m_TextAsset = (TextAsset) Resources.Load("Counts", typeof(TextAsset)) as TextAsset;
+            countList = JsonMapper.ToObject<List<int>>(m_TextAsset.text);
+
+            int start = 0;
+
+            int end;
+
+            // Past level 35, every recorded segment is shown. Otherwise, one segment is shown per
+            // cleared level.
+            if (DataScript.Instance.m_CurrentLevel > 35)
+            {
+                end = countList.Count;
+            }
+            else
+            {
+                end = DataScript.Instance.m_CurrentLevel-1;
+            }
+
+            for (int i = 0; i < end; i++)
+            {
+                start += countList[i];
+            }
+            // After a level is cleared, its segment is left out of the instant batch, and Draw
+            // reveals it one dot at a time.
+            if(DataScript.Instance.isDrawPoints)
+            {
+                start -= countList[end-1];
+                StartCoroutine(Draw(end-1,start));
+            }
+            for (int i = 0; i < start; i++)
+            {
+                obj = Instantiate(m_Point, new Vector3(Convert.ToSingle(pointsList[i].x), Convert.ToSingle(pointsList[i].y), 0),
+                                  Quaternion.identity);
+                obj.transform.SetParent(parent);
+            }
+        }
+       
+        private IEnumerator Draw(int _index,int _start)
+        {
+            // Segment _index's dots start at _start in pointsList, because the segment counts are
+            // summed in order.
+            int count = _start + countList[_index];
+            int i = _start;
+            yield return new WaitForSeconds(0.2f);
+            // Clearing the flag makes a later Load show this segment at once instead of animating
+            // it again.
+            DataScript.Instance.isDrawPoints = false;
+            while (i < count)
+            {
+                yield return new WaitForSeconds(0.75f);
+                obj = Instantiate(m_Point, new Vector3(Convert.ToSingle(pointsList[i].x), Convert.ToSingle(pointsList[i].y), 0),
+                                  Quaternion.identity);
+                obj.transform.SetParent(parent);
+                i++;
+            }
+            yield return new WaitForSeconds(0.5f);
+            MapController.Instance.AnimationForCurrentLevel();
+        }
+
+        private void Save()
+        {
+            Debug.Log(m_List.Count);
+              List<Point> Points = new List<Point>();
+            
+            for (int i = 0; i < m_List.Count; i++)
+            {
+                Point t = new Point();
+                t.x = m_List[i].x.ToString();
+                t.y = m_List[i].y.ToString();
+
+                Points.Add(t);
+            }
+
+             string test = JsonMapper.ToJson(Points);
+
+             // This writes into the project's Resources folder, which Load reads back as Points
+             // and Counts.
+             File.WriteAllText(Application.dataPath + "/Resources/Points.txt", test);
+
+           test = JsonMapper.ToJson(countList);
+           File.WriteAllText(Application.dataPath + "/Resources/Counts.txt",test);
+        }
+    }
+}

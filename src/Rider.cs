@@ -1,0 +1,78 @@
+using UnityEngine;
+using System.Collections;
+using Spine.Unity;
+using Spine;
+using DG.Tweening;
+public class Controller : MonoBehaviour {
+	public SkeletonAnimation m_Bicycle;
+	public SkeletonAnimation m_Rider;
+	public SkeletonAnimation m_Wheel;
+	public SkeletonAnimation m_FronyPedal;
+	public SkeletonAnimation m_BackPedal;
+	public SkeletonAnimation m_LeftHand;
+	public SkeletonAnimation m_LeftLeg;
+	public SkeletonAnimation m_RightLeg;
+
+	// Use this for initialization
+	void Start () {
+		// Delayed by a second before the fade components are attached.
+		Invoke ("AddScript", 1);
+	}
+	void AddScript(){
+		m_Bicycle.gameObject.AddComponent<Test> ();
+		m_Rider.gameObject.AddComponent<Test2> ();
+		m_Wheel.gameObject.AddComponent<Test> ();
+		m_FronyPedal.gameObject.AddComponent<Test> ();
+		m_BackPedal.gameObject.AddComponent<Test> ();
+		m_LeftHand.gameObject.AddComponent<Test> ();
+		m_LeftLeg.gameObject.AddComponent<Test> ();
+		m_RightLeg.gameObject.AddComponent<Test> ();
+	}
+}
+
+/// <summary>
+/// Loops the renderer's materials between opaque and clear every 0.4 s, reapplying them if the
+/// renderer swaps its materials.
+/// </summary>
+public class Test : MonoBehaviour{
+	Material[] _materials;
+	Material material;
+	bool b;
+	// Use this for initialization
+	void Start () {
+		// The materials accessor returns instance copies, which these fades then drive.
+		_materials = this.gameObject.GetComponent<MeshRenderer> ().materials;
+		StartCoroutine (DoFade (true));
+	}
+	IEnumerator DoFade(bool f)
+	{
+		
+		
+		Debug.Log(f);
+		if (f) {
+			for (int i = 0; i < _materials.Length; i++) {
+				_materials [i].SetColor ("_Color", new Color (1f, 1f, 1f, 1f));
+				_materials [i].DOColor (Color.clear, 0.4f).SetEase (Ease.Linear);
+			}
+		} else {
+			for (int i = 0; i < _materials.Length; i++) {
+				_materials [i].SetColor ("_Color", new Color (1f, 1f, 1f, 0f));
+				// The fade-in takes 1 s, yet the next fade-out starts after 0.4 s, so this tween
+				// is cut short.
+				_materials [i].DOColor (Color.white, 1f).SetEase (Ease.Linear);
+			}
+		}
+		yield return new WaitForSeconds (0.4f);
+		StartCoroutine (DoFade(!f));
+	}
+	void Update(){
+		b = false;
+		for (int i = 0; i < _materials.Length; i++) {
+			if (this.gameObject.GetComponent<MeshRenderer>().material == _materials[i])
+				b = true;
+		}
+		if (!b) {
+			this.gameObject.GetComponent<MeshRenderer>().materials = _materials;
+		}
+	}
+}
