@@ -9,7 +9,7 @@ using Arcade;
 /// Drives eight separate Spine skeletons as one rider and bike. Every animation, skin, flip and
 /// speed change has to reach each part or the parts drift out of sync.
 /// </summary>
-public class BicycleScript : MonoBehaviour {
+public partial class BicycleScript : MonoBehaviour {
 	public Transform[] Wheels;
 
 	SkeletonAnimation m_Bicycle;

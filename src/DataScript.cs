@@ -17,6 +17,7 @@ public class DataScript : MonoBehaviour {
 
     public int m_CurrentLevel;
     public int m_NowLevel;
+    public int m_LevelsOnWorld = 7;
 	public int m_CharacterID;
 	public int m_ButtonMapID;
 	public bool isArcade = false;

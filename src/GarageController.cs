@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using FenveFen;
 using DG.Tweening;
-using FenveFen.Ad;
 
 public class GarageController : MonoBehaviour {
 	public static GarageController Instance;

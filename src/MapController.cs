@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using FenveFen;
-using Stores;
 using DG.Tweening;
-using AdmobAdLib;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Mkey;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;

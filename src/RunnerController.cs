@@ -4,7 +4,6 @@ using DG.Tweening;
 using System.Collections;
 using FenveFen;
 using UnityEngine.SceneManagement;
-using FenveFen.RocketScreen;
 using System.Runtime.CompilerServices;
 using System;
 

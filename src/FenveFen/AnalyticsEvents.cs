@@ -1,0 +1,17 @@
+namespace FenveFen
+{
+	public enum AnalyticsEvents
+	{
+		LogScreen,
+		Custom,
+		StartApplication,
+		CloseApplication,
+		BannerClicked,
+		InterstitialClicked,
+		OpenPub,
+		OpenPromo,
+		NeatPlugError,
+		HomeAdsError,
+		LevelComplete,
+	}
+}
