@@ -13,6 +13,10 @@ namespace Player
 		{
 			Engine.Reset ();
 			Engine.RegisterScene ("Menu", MenuScene.Build);
+			Engine.RegisterScene ("Map", MapScene.Build);
+			Engine.RegisterScene ("Garage", GarageScene.Build);
+			Engine.RegisterScene ("Runner", RunnerScene.Build);
+			Engine.RegisterScene ("Arcade", ArcadeScene.Build);
 			Engine.Load (Managers);
 			SceneManager.LoadScene (scene);
 			Engine.Frame ();
