@@ -354,17 +354,8 @@ namespace LitJson {
             DoValidation(Condition.Value);
             PutNewline();
 
-            // Removes the two characters after the exponent letter when more follow it.
-            var full = Convert.ToString(number, number_format);
-    
-            // Remove 00 after ex.
-            var index = full.IndexOfAny(new char[] {'e', 'E'});
-            // Example: "1E+038" becomes "1E38", which also drops the sign.
-            if (index >= 0 && index + 3 < full.Length)
-            {
-                full = full.Remove(index +1, 2);
-            }
-            Put(full);
+            // The shortest text that reads back as the same float, e.g. "1E-38".
+            Put(Convert.ToString(number, number_format));
 
             context.ExpectingValue = false;
         }
@@ -454,8 +445,9 @@ namespace LitJson {
             PutNewline ();
 
             PutString (property_name);
+            writer.Write (':');
 
-            // Pretty print writes "name" followed by a space before the value.
+            // Pretty print then pads with the current indentation and a space before the value.
             if (pretty_print) {
                 // writer.Write is required for text formatting 
                 // on derived classes, Put is to ignore the 
