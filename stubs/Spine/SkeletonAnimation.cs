@@ -20,7 +20,7 @@ namespace Spine.Unity
 		public float timeScale = 1;
 		[NonSerialized] public AnimationState state;
 		[NonSerialized] public Skeleton skeleton;
-		public Skeleton Skeleton => skeleton;
+		public Skeleton Skeleton { get { Initialize(false); return skeleton; } }
 
 		void Awake()
 		{
