@@ -10,6 +10,8 @@ namespace Player
 {
 	public static class Program
 	{
+		public static bool RecordTrail;
+
 		public static int Main (string[] args)
 		{
 			string scene = "Menu";
@@ -24,8 +26,9 @@ namespace Player
 				case "--screen": var wh = v.Split ('x'); Screen.SetResolution (int.Parse (wh [0]), int.Parse (wh [1]), false); i++; break;
 				case "--tap": actions.AddRange (Actions.Tap (v)); i++; break;
 				case "--drag": actions.AddRange (Actions.Drag (v)); i++; break;
+				case "--record-trail": RecordTrail = true; scene = "Map"; break;
 				default:
-					Console.Error.WriteLine ("usage: --scene NAME --seconds N --screen WxH --tap NAME@T --tap X,Y@T --drag X1,Y1:X2,Y2@T");
+					Console.Error.WriteLine ("usage: --scene NAME --seconds N --screen WxH --tap NAME@T --tap X,Y@T --drag X1,Y1:X2,Y2@T --record-trail");
 					return 2;
 				}
 			}

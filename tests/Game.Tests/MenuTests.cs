@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -21,6 +22,34 @@ namespace Game.Tests
 			Tap ("Girl");
 			Assert.Equal (1, Pref ("Gender"));
 			Assert.False (Find<MainMenuController> ().m_GenderMenu.activeSelf);
+		}
+
+		static int Skin (string[] skins, PromoBicycleScript promo, string part)
+		{
+			return System.Array.IndexOf (skins, promo.transform.FindChild ("Bicycle").FindChild (part).GetComponent<Spine.Unity.SkeletonAnimation> ().skeleton.Skin);
+		}
+
+		[Fact]
+		public void NewSkinsComeFromThePoolNeverOneARiderHolds ()
+		{
+			Start ("Menu", "Gender=1", "CurrentLevel=12", "Character=3");
+			Engine.Frame ();
+			var menu = Find<MainMenuController> ();
+			var data = DataScript.Instance;
+			var promos = Object.FindObjectsOfType<PromoBicycleScript> ();
+			int[] bikes = promos.Select (p => Skin (data.BicycleSkins, p, "Bicycle")).ToArray ();
+			int[] riders = promos.Select (p => Skin (data.RiderSkins, p, "Rider")).ToArray ();
+			var drawnBikes = new HashSet<int> (bikes);
+			var drawnRiders = new HashSet<int> (riders);
+			for (int n = 0; n < 60; n++) {
+				int i = n % promos.Length, bike = menu.GetNewBicycle (bikes [i]), rider = menu.GetNewRider (riders [i]);
+				Assert.DoesNotContain (bike, bikes);
+				Assert.DoesNotContain (rider, riders);
+				drawnBikes.Add (bikes [i] = bike);
+				drawnRiders.Add (riders [i] = rider);
+			}
+			Assert.Equal (data.BicycleSkins.Length, drawnBikes.Count);
+			Assert.Equal (data.RiderSkins.Length, drawnRiders.Count);
 		}
 	}
 }
