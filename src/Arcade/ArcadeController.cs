@@ -624,9 +624,9 @@ namespace Arcade
                     AudioController.PlaySound("hp-27", AudioController.StreamGroup.FX, 1, false, 1);
                 }
 
-                // The lambda reads lifes_count when it runs, so a further hit within 0.7 s shrinks
-                // a different icon.
-                Lifes[lifes_count].DOShakeScale(0.7f, 1).OnComplete(() => { Lifes[lifes_count].DOScale(Vector3.zero, 0.5f); });
+                // The icon is taken now, so a further hit within 0.7 s still shrinks this one.
+                var life = Lifes[lifes_count];
+                life.DOShakeScale(0.7f, 1).OnComplete(() => { life.DOScale(Vector3.zero, 0.5f); });
 
                 if (lifes_count == 0)
                     return true;
@@ -659,9 +659,9 @@ namespace Arcade
                 }
             }
 
-            // Speeds up once when distance passes a multiple of SpeedUpStep; the flag stops
-            // repeats while distance stays inside that 0.05 window.
-            if ((distance + 1) % SpeedUpStep < 0.05)
+            // Speeds up once when distance passes a multiple of SpeedUpStep; the window is one
+            // frame's travel, and the flag stops repeats while distance stays inside it.
+            if ((distance + 1) % SpeedUpStep < velocity * 0.4f * AccDeltaTime)
             {
                 if (!speedIncreased)
                 {
