@@ -18,6 +18,13 @@ namespace Player
 			Engine.RegisterScene ("Runner", RunnerScene.Build);
 			Engine.RegisterScene ("Arcade", ArcadeScene.Build);
 			Engine.Load (Managers);
+			if (scene == "Runner" || scene == "Arcade") {
+				// A ride started directly plays the newest level, as the Map and the Garage would choose it.
+				var data = DataScript.Instance;
+				data.ChekCloud (data.m_CurrentLevel);
+				int part = (data.m_CurrentLevel - 1) % 7;
+				data.m_BicycleID = part < 6 ? (data.m_CurrentLevel - 1) / 7 * 6 + part : -1;
+			}
 			SceneManager.LoadScene (scene);
 			Engine.Frame ();
 		}

@@ -17,13 +17,6 @@ namespace Player
 
 		public static void Build ()
 		{
-			var data = DataScript.Instance;
-			if (data.m_NowLevel == 0) {
-				// Started directly: the newest level, as the Map and the Garage would choose it.
-				data.ChekCloud (data.m_CurrentLevel);
-				int part = (data.m_CurrentLevel - 1) % 7;
-				data.m_BicycleID = part < 6 ? (data.m_CurrentLevel - 1) / 7 * 6 + part : -1;
-			}
 			Player.Build.Camera (0, 0);
 			Player.Build.Sprite ("Sky", null, 0, 0, -100);
 			var ground = Player.Build.Obj ("Ground", null, 0, -3.8f);

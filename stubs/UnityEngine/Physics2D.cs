@@ -14,6 +14,7 @@ namespace UnityEngine
 		public bool fixedAngle;
 		public Vector2 centerOfMass;
 		public float gravityScale = 1;
+		public float mass = 1;
 		[NonSerialized] internal Vector2 m_Force, m_Impulse;
 
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -112,6 +113,15 @@ namespace UnityEngine
 		public static Vector2 gravity = new Vector2(0, -9.81f);
 		const float Climb = 0.25f, Touch = 0.01f;
 		static HashSet<(Collider2D, Collider2D)> s_Contacts = new HashSet<(Collider2D, Collider2D)>();
+		static HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
+
+		// The project's layer collision matrix: ignored pairs neither hold each other up nor touch.
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore) { s_Ignored.Add((layer1, layer2)); s_Ignored.Add((layer2, layer1)); }
+			else { s_Ignored.Remove((layer1, layer2)); s_Ignored.Remove((layer2, layer1)); }
+		}
+		static bool Ignored(Collider2D a, Collider2D b) => s_Ignored.Contains((a.gameObject.layer, b.gameObject.layer));
 
 		static List<Collider2D> Colliders() => Engine.Colliders.Where(c => c.enabled && c.gameObject.Live).ToList();
 
@@ -189,7 +199,7 @@ namespace UnityEngine
 			var bodies = Engine.Bodies.Where(b => b.gameObject.Live).ToList();
 			foreach (var body in bodies)
 			{
-				if (!body.isKinematic) body.velocity += gravity * body.gravityScale * dt + body.m_Force * dt + body.m_Impulse;
+				if (!body.isKinematic) body.velocity += gravity * body.gravityScale * dt + (body.m_Force * dt + body.m_Impulse) / body.mass;
 				body.m_Force = body.m_Impulse = Vector2.zero;
 				body.transform.position += (Vector3)(body.velocity * dt);
 			}
@@ -207,7 +217,7 @@ namespace UnityEngine
 				foreach (var c in colliders)
 				{
 					var cb = box[c];
-					if (c.isTrigger || bodyOf[c] == body || cb.min.x > right || cb.max.x < left || cb.min.y > from || cb.max.y < bottom) continue;
+					if (c.isTrigger || bodyOf[c] == body || own.TrueForAll(o => Ignored(o, c)) || cb.min.x > right || cb.max.x < left || cb.min.y > from || cb.max.y < bottom) continue;
 					foreach (var x in new[] { left, (left + right) / 2, right })
 					{
 						var y = Surface(shape[c], x, from);
@@ -218,6 +228,7 @@ namespace UnityEngine
 				float dy = top.Value - bottom;
 				body.transform.position += new Vector3(0, dy, 0);
 				if (body.velocity.y < 0) body.velocity.y = 0;
+				if (!body.fixedAngle) body.transform.rotation = Quaternion.identity; // a body free to turn settles level on what holds it
 				foreach (var c in colliders.Where(c => bodyOf[c] == body))
 				{
 					foreach (var path in shape[c]) for (int i = 0; i < path.Length; i++) path[i].y += dy;
@@ -238,6 +249,7 @@ namespace UnityEngine
 					Rigidbody2D ra = body[i], rc = body[j];
 					if ((object)ra == rc) continue;
 					Collider2D a = colliders[i], c = colliders[j];
+					if (Ignored(a, c)) continue;
 					bool trigger = a.isTrigger || c.isTrigger;
 					if (!trigger && (ra == null || ra.isKinematic) && (rc == null || rc.isKinematic)) continue;
 					Bounds p = bounds[i], q = bounds[j];
