@@ -20,8 +20,8 @@ public class IceScript : MonoBehaviour
 		if(m_SkeletonAnimation == null || m_SkeletonAnimation.state == null)
 			return;
 			
-		m_SkeletonAnimation.state.End += OnEnd;
 		m_SkeletonAnimation.state.SetAnimation(0, "Idle", false);
+		m_SkeletonAnimation.state.End += OnEnd;
 		StartCoroutine(Animation(Random.Range(m_MinTimer, m_MaxTimer)));
 	}
 

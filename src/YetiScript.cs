@@ -27,8 +27,8 @@ public class YetiScript : MonoBehaviour
 	void OnDisable ()
 	{
 		StopAllCoroutines();
-		m_SkeletonAnimation.state.ClearTrack(0);
 		m_SkeletonAnimation.state.End -= OnEnd;
+		m_SkeletonAnimation.state.ClearTrack(0);
 	}
 
 	IEnumerator Animation (float timer)

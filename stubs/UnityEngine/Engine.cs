@@ -132,12 +132,14 @@ namespace UnityEngine
 					if (!c.m_Destroyed) c.Wake();
 		}
 
-		internal static void Sleep(GameObject root)
+		// `off` deactivates before OnDisable is sent, so the objects read as inactive in it, as in Unity.
+		internal static void Sleep(GameObject root, Action off = null)
 		{
-			foreach (var g in Tree(root))
-				if (g.activeInHierarchy)
-					foreach (var c in g.m_Components.ToList())
-						if (c is MonoBehaviour b) Stop(b);
+			var awake = Tree(root).Where(g => g.activeInHierarchy).ToList();
+			off?.Invoke();
+			foreach (var g in awake)
+				foreach (var c in g.m_Components.ToList())
+					if (c is MonoBehaviour b) Stop(b);
 		}
 
 		static void Stop(MonoBehaviour b)

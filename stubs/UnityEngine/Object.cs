@@ -83,7 +83,7 @@ namespace UnityEngine
 		{
 			if (m_Active == value) return;
 			bool was = activeInHierarchy;
-			if (!value && was && !IsAsset) Engine.Sleep(this);
+			if (!value && was && !IsAsset) Engine.Sleep(this, () => m_Active = false);
 			m_Active = value;
 			if (value && activeInHierarchy && !IsAsset && Engine.Loading == 0) Engine.Wake(Engine.Tree(this));
 		}
