@@ -3,8 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
-/// Drives the rider's bicycle visuals: wheel and pedal texture scrolling, pedal rotation, frame
-/// skins, and forwards speech, jump and fade calls to the rider and effects components.
+/// The older sprite bicycle's pedal sets and its voice lines around an ad.
 /// </summary>
 public partial class BicycleScript : MonoBehaviour
 {
@@ -17,7 +16,7 @@ public partial class BicycleScript : MonoBehaviour
     {
         foreach (Transform t in Pedals)
         {
-            // Each call starts a new 0.1 s tween, and this runs every frame through SetPedalSpeed.
+            // Each call starts a new 0.1 s tween.
             t.DOLocalRotate(rotation, 0.1f);
         }
     }
