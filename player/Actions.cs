@@ -37,15 +37,18 @@ namespace Player
 			return list;
 		}
 
-		/// <summary>A screen point from "X,Y", or the on-screen point of the active object named so.</summary>
+		/// <summary>A screen point from "X,Y", or the point of the active object named so, if it lies on the screen.</summary>
 		public static Vector2 Point (string what)
 		{
 			string[] xy = what.Split (',');
 			if (xy.Length == 2 && float.TryParse (xy [0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x))
 				return new Vector2 (x, Program.F (xy [1]));
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform> ())
-				if (t.name == what && t.gameObject.activeInHierarchy)
-					return Camera.main.WorldToScreenPoint (t.position);
+				if (t.name == what && t.gameObject.activeInHierarchy) {
+					Vector2 p = Camera.main.WorldToScreenPoint (t.position);
+					if (p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height)
+						return p;
+				}
 			throw new ArgumentException ("no active object named " + what);
 		}
 	}

@@ -1,3 +1,4 @@
+extern alias LitJsonPackage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -192,16 +193,10 @@ namespace Game.Tests
 			Assert.InRange (picks.Count (i => i == 1), 900, 1100);
 		}
 
-		static object Writer ()
-		{
-			// The LitJson package holds a JsonWriter of the same name; this is the game's own copy.
-			return Activator.CreateInstance (typeof (AnalyticsManager).Assembly.GetType ("LitJson.JsonWriter"));
-		}
-
 		[Fact]
 		public void JsonWriterWritesValidJsonAndFloatsThatReadBack ()
 		{
-			dynamic w = Writer ();
+			var w = new LitJson.JsonWriter ();
 			w.WriteObjectStart ();
 			w.WritePropertyName ("name");
 			w.Write ("a\"b\\c\n\t\u00e9/");
@@ -215,22 +210,22 @@ namespace Game.Tests
 			w.WriteObjectEnd ();
 			string text = w.ToString ();
 			Assert.Equal ("{\"name\":\"a\\\"b\\\\c\\n\\t\\u00E9/\",\"list\":[1,2.5,true,null,7],\"o\":{}}", text);
-			Assert.Equal ("a\"b\\c\n\t\u00e9/", (string)LitJson.JsonMapper.ToObject (text)["name"]);
+			Assert.Equal ("a\"b\\c\n\t\u00e9/", (string)LitJsonPackage::LitJson.JsonMapper.ToObject (text)["name"]);
 
 			float[] floats = { 1E-38f, 1.5E+20f, -3.25E-7f, 0.1f, float.MaxValue, float.Epsilon };
-			w = Writer ();
+			w = new LitJson.JsonWriter ();
 			w.WriteArrayStart ();
 			foreach (float f in floats)
 				w.Write (f);
 			w.WriteArrayEnd ();
-			var back = LitJson.JsonMapper.ToObject ((string)w.ToString ());
+			var back = LitJsonPackage::LitJson.JsonMapper.ToObject (w.ToString ());
 			Assert.Equal (floats, Enumerable.Range (0, floats.Length).Select (i => (float)(double)back[i]));
 		}
 
 		[Fact]
 		public void JsonWriterPrettyPrintsWithItsIndent ()
 		{
-			dynamic w = Writer ();
+			var w = new LitJson.JsonWriter ();
 			w.PrettyPrint = true;
 			w.IndentValue = 2;
 			w.WriteObjectStart ();
@@ -242,13 +237,13 @@ namespace Game.Tests
 			w.Write ("x");
 			w.WriteArrayEnd ();
 			w.WriteObjectEnd ();
-			Assert.Equal ("\n{\n  \"a\":   1,\n  \"b\":   [\n    true,\n    \"x\"\n  ]\n}", (string)w.ToString ());
+			Assert.Equal ("\n{\n  \"a\":   1,\n  \"b\":   [\n    true,\n    \"x\"\n  ]\n}", w.ToString ());
 		}
 
 		[Fact]
 		public void JsonWriterThrowsOnStructureErrorsWhenValidating ()
 		{
-			var faults = new (Action<dynamic> write, string message)[] {
+			var faults = new (Action<LitJson.JsonWriter> write, string message)[] {
 				(w => w.Write (1), "Can't add a value here"),
 				(w => { w.WriteObjectStart (); w.Write (1); }, "Can't add a value here"),
 				(w => { w.WriteObjectStart (); w.WriteArrayStart (); }, "Expected a property"),
@@ -258,16 +253,16 @@ namespace Game.Tests
 				(w => { w.WriteArrayStart (); w.WriteArrayEnd (); w.WriteArrayStart (); }, "A complete JSON symbol has already been written"),
 			};
 			foreach (var f in faults)
-				Assert.Equal (f.message, Assert.Throws<LitJson.JsonException> (() => f.write (Writer ())).Message);
+				Assert.Equal (f.message, Assert.Throws<LitJsonPackage::LitJson.JsonException> (() => f.write (new LitJson.JsonWriter ())).Message);
 
-			dynamic loose = Writer ();
+			var loose = new LitJson.JsonWriter ();
 			loose.Validate = false;
 			loose.WriteObjectStart (); loose.Write (1); loose.WriteObjectEnd ();
-			Assert.Equal ("{1}", (string)loose.ToString ());
+			Assert.Equal ("{1}", loose.ToString ());
 			loose.Reset ();
 			loose.Validate = true;
 			loose.WriteArrayStart (); loose.WriteArrayEnd ();
-			Assert.Equal ("[]", (string)loose.ToString ());
+			Assert.Equal ("[]", loose.ToString ());
 		}
 
 		[Fact]
