@@ -27,6 +27,8 @@ public class MainMenuController : MonoBehaviour
 		/// </summary>
 		public void StartBicycle ()
 		{
+				m_Riders.Clear ();
+				m_Bicycles.Clear ();
 				for (int i = 0; i < DataScript.Instance.RiderSkins.Length; i++) {
 						m_Riders.Add (i);
 				}

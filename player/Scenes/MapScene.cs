@@ -8,7 +8,7 @@ namespace Player
 {
 	public static class MapScene
 	{
-		/// <summary>Marker i (0 the trail's start, 1..35 the levels): 2.7 apart in x, y in a zigzag.</summary>
+		/// <summary>The marker of level i (1..35): 2.7 apart in x, y in a zigzag.</summary>
 		public static Vector3 Marker (int i)
 		{
 			return new Vector3 (-6 + 2.7f * i, i % 3 == 0 ? -3 : i % 3 == 1 ? -0.5f : -1.5f, 0);
@@ -32,8 +32,7 @@ namespace Player
 				parts [i].transform.localScale = new Vector3 (20.4f, 10, 1);
 			}
 
-			var levels = new Transform[36];
-			levels [0] = Player.Build.Sprite ("Home", null, Marker (0).x, Marker (0).y, 5).transform;
+			var levels = new Transform[35];
 			Sprite active = Player.Build.Art ("LevelActive"), inactive = Player.Build.Art ("LevelInactive"), current = Player.Build.Art ("LevelCurrent");
 			for (int i = 1; i <= 35; i++) {
 				var go = Player.Build.Tappable ("Level" + i, null, Marker (i).x, Marker (i).y, 2, 2);
@@ -43,7 +42,7 @@ namespace Player
 				button.m_Active = active;
 				button.m_Inactive = inactive;
 				button.m_CurrentLevel = current;
-				levels [i] = go.transform;
+				levels [i - 1] = go.transform;
 			}
 
 			var map = Player.Build.Obj ("MapController").AddComponent<MapController> ();
@@ -90,7 +89,7 @@ namespace Player
 
 			var paths = Player.Build.Obj ("WaypointManager").AddComponent<WaypointManager> ();
 			var first = new PathData { pathName = "First" };
-			for (int i = 0; i < 36; i++)
+			for (int i = 1; i <= 35; i++)
 				first.waypoints.Add (Marker (i));
 			// The recorder ends a segment one frame past its marker, so the path runs on past the last.
 			first.waypoints.Add (Marker (35) + new Vector3 (2, 0, 0));
@@ -99,7 +98,7 @@ namespace Player
 			var point = Engine.Prefab ("Point").AddComponent<SpriteRenderer> ();
 			point.sprite = Player.Build.Art ("Point");
 			point.sortingOrder = 5;
-			var demo = Player.Build.Sprite ("PlayerDemo", null, Marker (0).x, Marker (0).y, 20).gameObject.AddComponent<PlayerDemo> ();
+			var demo = Player.Build.Sprite ("PlayerDemo", null, Marker (1).x, Marker (1).y, 20).gameObject.AddComponent<PlayerDemo> ();
 			demo.isEditorMode = Program.RecordTrail;
 			demo.m_Point = point.gameObject;
 			demo.m_Levels = levels;

@@ -13,7 +13,11 @@ namespace Game.Tests
 
 		static GameObject Menu => Find<MapController> ().m_Menu;
 
-		static int Dots => Find<Transform> ("Trail").GetComponentsInChildren<SpriteRenderer> ().Length;
+		static float[] DotsX => Find<Transform> ("Trail").GetComponentsInChildren<SpriteRenderer> ().Select (r => r.transform.position.x).ToArray ();
+
+		static int Dots => DotsX.Length;
+
+		static float LevelX (int level) => Find<Transform> ("Level" + level).position.x;
 
 		static int[] Counts => File.ReadAllText (Path.Combine (Application.dataPath, "Resources", "Counts.txt")).Trim ('[', ']').Split (',').Select (int.Parse).ToArray ();
 
@@ -43,6 +47,7 @@ namespace Game.Tests
 				Assert.Same (b.m_Level == 12 ? b.m_CurrentLevel : b.m_Level < 12 ? b.m_Active : b.m_Inactive, b.GetComponent<SpriteRenderer> ().sprite);
 			}
 			Assert.Equal (Find<Transform> ("Level12").position.x, CameraX, 3);
+			Assert.InRange (DotsX.Max (), LevelX (11), LevelX (12));
 			Assert.False (Menu.activeSelf);
 			Assert.False (TutorialScript.Instance.m_Finger.gameObject.activeSelf);
 		}
@@ -176,6 +181,7 @@ namespace Game.Tests
 			Assert.Equal (counts.Take (3).Sum () + 1, Dots);
 			Run (0.75f * (counts [3] - 1) + 0.6f);
 			Assert.Equal (counts.Take (4).Sum (), Dots);
+			Assert.All (DotsX.Skip (counts.Take (3).Sum ()), x => Assert.InRange (x, LevelX (4), LevelX (5)));
 			Assert.True (Find<ButtonControllerForChoiceLevel> ("Level5").isActive);
 			Assert.False (DataScript.Instance.isDrawPoints);
 			Assert.Equal (5, Pref ("CurrentLevel"));
@@ -202,7 +208,7 @@ namespace Game.Tests
 			}
 			foreach (string file in new[] { "Points.txt", "Counts.txt" })
 				Assert.Equal (File.ReadAllText (Path.Combine (shipped, "Resources", file)), File.ReadAllText (Path.Combine (temp, "Resources", file)));
-			Assert.Equal (35, Counts.Length);
+			Assert.Equal (34, Counts.Length);
 			Assert.True (Printed ("[log] " + Counts.Sum ()));
 			Directory.Delete (temp, true);
 		}

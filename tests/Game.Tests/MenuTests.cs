@@ -22,6 +22,12 @@ namespace Game.Tests
 			Tap ("Girl");
 			Assert.Equal (1, Pref ("Gender"));
 			Assert.False (Find<MainMenuController> ().m_GenderMenu.activeSelf);
+			var promos = Object.FindObjectsOfType<PromoBicycleScript> ();
+			for (int n = 0; n < 150; n++) {
+				Run (0.2f);
+				Assert.Equal (3, promos.Select (p => Skin (DataScript.Instance.BicycleSkins, p, "Bicycle")).Distinct ().Count ());
+				Assert.Equal (3, promos.Select (p => Skin (DataScript.Instance.RiderSkins, p, "Rider")).Distinct ().Count ());
+			}
 		}
 
 		static int Skin (string[] skins, PromoBicycleScript promo, string part)
