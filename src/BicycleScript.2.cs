@@ -311,15 +311,15 @@ public partial class BicycleScript : MonoBehaviour {
 	}
 
 	public void SetPedalSpeed(float speed, bool change = false){
-		// Speeds change only while moving unless forced. In arcade mode the rider body keeps its
-		// own speed.
+		// Speeds change only while moving unless forced. In arcade mode the rider body and hand keep
+		// their own speed.
 		if(isMove || change){
 			m_LeftLeg.timeScale = speed;
 			m_RightLeg.timeScale = speed;
 			m_FrontPedal.timeScale = speed;
 			m_BackPedal.timeScale = speed;
 			if(ArcadeController.Instance == null)
-				m_Rider.timeScale = speed;
+				m_Rider.timeScale = m_LeftHand.timeScale = speed;
 			m_Bicycle.timeScale = speed;
 		}
 		

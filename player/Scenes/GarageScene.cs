@@ -52,8 +52,9 @@ namespace Player
 			}
 			garage.m_ColorButton = Player.Build.Button ("ColorButton", null, -7.5f, 3.5f, garage.ViewColorPanel);
 			garage.PlayButton = Player.Build.Button ("Play", null, 7.5f, -3.5f, garage.Play, 2, 1).transform;
-			Player.Build.Button ("ArrowLeft", null, -6, -3.5f, () => SphereScript.instance.ToLeft (true));
-			Player.Build.Button ("ArrowRight", null, 6, -3.5f, () => SphereScript.instance.ToRight (true));
+			// Each arrow turns the stand, then slides the platforms as long as the turn (one second).
+			Player.Build.Button ("ArrowLeft", null, -6, -3.5f, () => { SphereScript.instance.ToLeft (true); garage.ToLeft (1f); });
+			Player.Build.Button ("ArrowRight", null, 6, -3.5f, () => { SphereScript.instance.ToRight (true); garage.ToRight (1f); });
 		}
 	}
 }

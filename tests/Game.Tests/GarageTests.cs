@@ -46,7 +46,12 @@ namespace Game.Tests
 			Start ("Garage", "CurrentLevel=10", "Tutorial=1");
 			Run (0.5f);
 			Tap ("ArrowRight");
-			Run (1.2f);
+			Run (0.4f);
+			float[] slide = { Garage.m_Platforms [0].transform.localPosition.x, Garage.m_Platforms [1].transform.localPosition.x };
+			Assert.True (slide [0] < 0 && slide [0] > -6 && slide [1] > 0 && slide [1] < 6);
+			Tap ("ArrowRight");
+			Run (0.8f);
+			Assert.Equal (new[] { -6f, 0, 6 }, Garage.m_Platforms.Take (3).Select (p => p.transform.localPosition.x));
 			Assert.True (InFront (1));
 			Assert.Equal (1, Pref ("Bicycle"));
 			Assert.Equal (1, Pref ("Color"));
@@ -88,6 +93,7 @@ namespace Game.Tests
 			Assert.Equal (3.85f, Garage.m_ColorPanel.transform.localPosition.y, 3);
 			Run (3.5f);
 			Assert.Equal (6.7f, Garage.m_ColorPanel.transform.localPosition.y, 3);
+			Assert.Throws<System.ArgumentException> (() => Tap ("Color3"));
 		}
 
 		[Fact]

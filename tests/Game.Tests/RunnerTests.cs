@@ -98,6 +98,9 @@ namespace Game.Tests
 			Assert.True (Runner.SpeedometerBody.gameObject.activeSelf);
 			Run (1);
 			Assert.All (Runner.players, p => Assert.True (p.rigidbody_component.velocity.x > 0));
+			float Pace (string part) => Rider (0).transform.FindChild (part).GetComponent<Spine.Unity.SkeletonAnimation> ().timeScale;
+			Assert.NotEqual (1, Pace ("Rider"));
+			Assert.Equal (Pace ("Rider"), Pace ("LeftHand"));
 		}
 
 		[Fact]
