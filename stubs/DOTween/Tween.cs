@@ -15,7 +15,8 @@ namespace DG.Tweening
 		internal Func<Action<float>> setup;
 		internal Action<float> apply;
 		internal TweenCallback onComplete;
-		internal float duration, delay, time, at; // at: start within its sequence, -1 outside one
+		internal float duration, at; // at: start within its sequence, -1 outside one
+		internal double delay, time; // counted as the engine's clock counts, ending within its 1e-6 s slack
 		internal int loops = 1, loop;
 		internal Ease ease = Ease.OutQuad;
 		internal bool autoKill = true, started, done, killed;
@@ -33,19 +34,19 @@ namespace DG.Tweening
 			if (this is Sequence s) foreach (Tween t in s.items) t.Kill();
 		}
 
-		internal void Update(float dt)
+		internal void Update(double dt)
 		{
-			if (delay > 0) { delay -= dt; if (delay > 0) return; dt = -delay; delay = 0; }
+			if (delay > 0) { delay -= dt; if (delay > 1e-6) return; dt = -delay; delay = 0; }
 			Goto(time + dt);
 		}
 
-		internal void Goto(float t)
+		internal void Goto(double t)
 		{
 			if (killed || done) return;
 			if ((object)target != null && target == null) { Kill(); return; }
 			if (!started) { started = true; apply = setup?.Invoke(); }
 			time = t;
-			while (time >= duration)
+			while (time >= duration - 1e-6)
 			{
 				Apply(duration);
 				if (killed) return;
@@ -55,7 +56,7 @@ namespace DG.Tweening
 				onComplete?.Invoke();
 				return;
 			}
-			Apply(time);
+			Apply((float)time);
 		}
 
 		internal virtual void Apply(float t)

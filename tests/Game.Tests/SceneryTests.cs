@@ -226,9 +226,12 @@ namespace Game.Tests
 				Camera (x);
 				var material = GameObject.FindGameObjectsWithTag ("Animations").First (g => g.transform.position.x == x).GetComponentInChildren<SpriteRenderer> ().material;
 				var hues = new List<float> ();
-				Watch (3, () => hues.Add (material.GetFloat ("_Hue")));
-				Assert.InRange (hues.Max (), x == 52 ? 0.045f : 0.95f, x == 52 ? 0.05f : 1);
+				Watch (6, () => hues.Add (material.GetFloat ("_Hue")));
+				float max = hues.Max ();
+				Assert.InRange (max, x == 52 ? 0.045f : 0.95f, x == 52 ? 0.05f : 1);
 				Assert.InRange (hues.Min (), 0, 0.005f);
+				// Still ramping after four ramps' time: the last 1.5 s pass the middle.
+				Assert.Contains (hues.Skip (hues.Count - 75), h => h > max * 0.4f && h < max * 0.6f);
 			}
 			Assert.StartsWith ("PolarLighting", Find<PolarLightingScript> ().GetComponent<SpriteRenderer> ().material.name);
 		}
