@@ -114,6 +114,8 @@ namespace Player
 
 			foreach (var rider in Object.FindObjectsOfType<PlayerParams> ()) {
 				rider.EyesA = Build.Obj ("Eyes", rider.transform, 0.3f, 1.2f).AddComponent<Animator> ();
+				rider.EyesA.clipLength = 1;
+				rider.EyesA.clipEvents.Add ((0.5f, "Clip"));
 				rider.EyesA.gameObject.AddComponent<PlayerClipEyes> ().Anim = rider.EyesA;
 			}
 			var runner = Object.FindObjectOfType<RunnerController> ();
@@ -131,7 +133,12 @@ namespace Player
 		public static void Arcade ()
 		{
 			var arcade = Object.FindObjectOfType<Arcade.ArcadeController> ();
-			arcade.barriersPrefabForLocation1.Find (b => b.tag == "Duck").AddComponent<DuckController> ().Duck_Sound = new AudioClip { name = "Duck", length = 1 };
+			// On a child: the clip's event reaches only its own object's scripts, and the duck's BarrierControllerSpine has a PlayIdleSound too.
+			var duck = Build.Obj ("Quack", arcade.barriersPrefabForLocation1.Find (b => b.tag == "Duck").transform);
+			duck.AddComponent<DuckController> ().Duck_Sound = new AudioClip { name = "Duck", length = 1 };
+			var idle = duck.AddComponent<Animator> ();
+			idle.clipLength = 2;
+			idle.clipEvents.Add ((1, "PlayIdleSound"));
 
 			var rig = Build.Obj ("FadeRider", null, 0, -2);
 			var parts = new SkeletonAnimation[8];

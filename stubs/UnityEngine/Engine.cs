@@ -82,6 +82,7 @@ namespace UnityEngine
 			foreach (var c in Routines.ToList())
 				if (c.Due) c.Step();
 			Routines.RemoveAll(c => c.m_Done);
+			foreach (Animator a in Find(typeof(Animator)).ToList()) if (a.enabled) a.Step(Time.deltaTime);
 			Each("LateUpdate");
 			Each("OnGUI");
 			while (Doomed.Count > 0)

@@ -267,7 +267,10 @@ namespace Game.Tests
 			float biggest = 0, backScale = 0;
 			bool wentOut = false;
 			Sprite crop = null;
+			var eyes = RunnerController.Instance.players.Select (r => (HashSet<string>)typeof (Animator).GetField ("m_Triggers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (r.EyesA)).ToList ();
+			int blinks = 0;
 			Watch (36, () => {
+				blinks += eyes.Count (t => t.Remove ("ClipEyes"));
 				biggest = Math.Max (biggest, -shaman.transform.localScale.x);
 				wentOut |= (shaman.transform.position - shaman.m_FinishPosition.position).magnitude < 0.01f;
 				if (wentOut && backScale == 0 && (shaman.transform.position - shaman.m_StartPosition.position).magnitude < 1e-4f)
@@ -279,14 +282,14 @@ namespace Game.Tests
 			Assert.Equal (1.35f, biggest, 3);
 			Assert.Equal (0.7f, backScale, 3);
 
-			foreach (var rider in RunnerController.Instance.players)
-				Assert.Same (rider.EyesA, rider.EyesA.GetComponent<PlayerClipEyes> ().Anim);
+			// The eyes' clip calls Clip once a second, which blinks one time in five.
+			Assert.InRange (blinks, eyes.Count * 36 / 10, eyes.Count * 36 / 3);
 			Assert.Equal (new Rect (0, 0, 144, 144), crop.rect);
 			Assert.True (Printed ("[log] 144  ||  144"));
 		}
 
 		[Fact]
-		public void ArcadeFadeRigBlinksEveryPart ()
+		public void ArcadeFadeRigBlinksEveryPartAndDucksQuackOnScreen ()
 		{
 			Start ("Arcade");
 			Run (1.1f);
@@ -303,7 +306,21 @@ namespace Game.Tests
 			});
 			Assert.True (low < 0.1f && high > 0.9f);
 			Assert.True (slotLow < 0.1f && slotHigh > 0.9f);
-			Assert.NotEmpty (Arcade.ArcadeController.Instance.self.GetComponentsInChildren<DuckController> (true));
+
+			// Barriers shielded so the ride goes on: the ducks' clip quacks only while one is on or near the screen.
+			foreach (var b in Arcade.ArcadeController.Instance.self.GetComponentsInChildren<Arcade.BarrierControllerSpine> (true)) {
+				b.tree_hole = true;
+				b.deactivated = true;
+			}
+			int quacks = 0, seen = Engine.Lines.Count;
+			Watch (30, () => {
+				for (; seen < Engine.Lines.Count; seen++)
+					if (Engine.Lines [seen] == "[speaker] play Duck") {
+						quacks++;
+						Assert.Contains (UnityEngine.Object.FindObjectsOfType<DuckController> (), d => Math.Abs (d.transform.position.x) < GetScreen.right + 0.5f);
+					}
+			});
+			Assert.True (quacks > 0);
 		}
 	}
 }
