@@ -229,14 +229,15 @@ namespace Player
 			go.layer = RiderLayer;
 			foreach (var wheel in bike.Wheels)
 				wheel.localPosition = new Vector3 (wheel.localPosition.x > 0 ? 0.5f : -0.5f, -0.2f, 0);
-			// Heavy: the speed cap rules the pace, and the push back after a barrier takes a while.
+			// The push of 700 a step adds 0.35, a tenth of the 3.5 cap: the cap rules the pace, and after a barrier
+			// the rider is back at it in 0.2 s, less than its pin (0.3 s, 0.6 s for opponents); jumps start at 9 and 8.
 			var body = go.AddComponent<Rigidbody2D> ();
-			body.mass = 200;
+			body.mass = 40;
 			body.gravityScale = 1.5f;
 			go.AddComponent<PolygonCollider2D> ();
 			var p = go.AddComponent<PlayerParams> ();
-			p.jumpForce = 90000;
-			p.doubleJumpForce = 80000;
+			p.jumpForce = 18000;
+			p.doubleJumpForce = 16000;
 			p.maxSpeed = 5;
 			p.Ground = 1 << GroundLayer;
 			p.Barriers = 1 << BarrierLayer;

@@ -167,6 +167,37 @@ namespace Game.Tests
 			Assert.Equal (1, Pref ("CurrentLevel"));
 		}
 
+		[Theory]
+		[InlineData (1)]
+		[InlineData (8)]
+		[InlineData (22)]
+		public void ARiderWhoNeverTapsLosesAndTheOrderIsTheCrossingOrder (int level)
+		{
+			Race (level, "CurrentLevel=" + level);
+			var crossed = new float?[4];
+			float lowest = 0;
+			while (Runner.finish_order.Count < 4 && Time.time < 300) {
+				Engine.Frame ();
+				for (int i = 0; i < 4; i++) {
+					lowest = System.Math.Min (lowest, Rider (i).transform.position.y);
+					if (crossed [i] == null && X (i) + 0.75f >= Runner.FinishF.position.x)
+						crossed [i] = Time.time;
+				}
+			}
+			var order = Runner.finish_order;
+			Assert.True (lowest > -4);
+			Assert.Equal (4, order.Distinct ().Count ());
+			Assert.NotEqual (0, order [0]);
+			int player = order.IndexOf (0);
+			for (int i = 1; i <= player; i++)
+				Assert.True (crossed [order [i - 1]] <= crossed [order [i]]);
+			for (int i = player + 1; i < 4; i++)
+				Assert.True (X (order [i - 1]) >= X (order [i]));
+			Run (3.5f);
+			Assert.True (Printed ("[analytics] LevelComplete {Type=Runner,Level=" + level + ",Victory=False}"));
+			Assert.Equal (level, Pref ("CurrentLevel"));
+		}
+
 		[Fact]
 		public void FinishOrderRanksRidersStillOnTheTrackByDistance ()
 		{
@@ -220,7 +251,8 @@ namespace Game.Tests
 		{
 			Race (1);
 			Run (20);
-			while (!Field<bool> (Rider (rider), "isGrounded"))
+			// Away from the track's own barriers, so no jump from a detector falls within the pin.
+			while (!Field<bool> (Rider (rider), "isGrounded") || barriers.Any (b => b.position.x - X (rider) > -2 && b.position.x - X (rider) < 6))
 				Engine.Frame ();
 			var barrier = barriers.OrderBy (b => Mathf.Abs (b.position.x - Runner.ActionCam.position.x)).First ();
 			barrier.position = new Vector3 (X (rider) + 1.2f, -3.2f);
