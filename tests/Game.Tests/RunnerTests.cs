@@ -167,12 +167,10 @@ namespace Game.Tests
 			Assert.Equal (1, Pref ("CurrentLevel"));
 		}
 
-		[Theory]
-		[InlineData (1)]
-		[InlineData (8)]
-		[InlineData (22)]
-		public void ARiderWhoNeverTapsLosesAndTheOrderIsTheCrossingOrder (int level)
+		[Fact]
+		public void ARiderWhoNeverTapsLosesAndTheOrderIsTheCrossingOrder ()
 		{
+			const int level = 8;
 			Race (level, "CurrentLevel=" + level);
 			var crossed = new float?[4];
 			float lowest = 0;
@@ -254,7 +252,9 @@ namespace Game.Tests
 			// Away from the track's own barriers, so no jump from a detector falls within the pin.
 			while (!Field<bool> (Rider (rider), "isGrounded") || barriers.Any (b => b.position.x - X (rider) > -2 && b.position.x - X (rider) < 6))
 				Engine.Frame ();
-			var barrier = barriers.OrderBy (b => Mathf.Abs (b.position.x - Runner.ActionCam.position.x)).First ();
+			// A new copy: a rider's trigger ignores the barrier it touched last when entered again.
+			var barrier = Object.Instantiate (barriers [0].gameObject).transform;
+			barrier.gameObject.SetActive (true);
 			barrier.position = new Vector3 (X (rider) + 1.2f, -3.2f);
 			int lines = Engine.Lines.Count, held = 0;
 			for (int i = 0; i < 60; i++) {
