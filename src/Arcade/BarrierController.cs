@@ -76,8 +76,8 @@ namespace Arcade
 				timer = Random.Range (1.8f, 2.2f);
 
 				anim = this.gameObject.GetComponent<Animator> (); 
-				// rend is only assigned further down, so this first pulse runs before the renderer
-				// lookup.
+				// fetching the correspondent renderer, which the first pulse scales
+				rend = this.GetComponentInChildren<SpriteRenderer>();
 				ActionAnimation (Random.value > 0.5f ? true : false);
 			}
 			
@@ -127,8 +127,7 @@ namespace Arcade
 				pos.x = -20;
 				transform.position = pos;
 			}
-			// Needs anim to be set, unlike HitDetected, which checks for null.
-			anim.SetBool ("HitDetected", false);
+			HitDetected (false);
 			// Starts a new pulse chain without killing any running one.
 			ActionAnimation (Random.value > 0.5f ? true : false);
 		}

@@ -35,9 +35,8 @@ namespace Arcade
         // does the trick of pausing 
         public void PauseAnimation(bool pause)
 		{
-            // Sets timeScale to zero whatever the argument, so it only pauses; ChekCamera is what
-            // restores it to 1.
-            m_SkeletonAnimation.timeScale = 0;        
+            // Resuming restores the time scale captured in Start.
+            m_SkeletonAnimation.timeScale = pause ? 0 : animSpeed;
 		}
 
 	    public void UpdateSpeed(float speed)

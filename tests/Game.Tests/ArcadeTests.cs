@@ -230,5 +230,22 @@ namespace Game.Tests
 			Assert.Contains (spawns.Values, n => n >= 2);
 			Assert.Equal (objects, A.self.GetComponentsInChildren<Transform> (true).Length);
 		}
+
+		[Fact]
+		public void ObstaclesPulseWithoutAnimatorAndResumeAfterPause ()
+		{
+			Ride ();
+			var pumpkin = new GameObject ("Pumpkin") { tag = "Pumpkin" };
+			var control = pumpkin.AddComponent<BarrierController> ();
+			Player.Build.Sprite ("Sprite", pumpkin.transform);
+			Run (0.5f);
+			Assert.NotEqual (1, pumpkin.transform.FindChild ("Sprite").localScale.x);
+			control.SwitchToIdle ();
+			var barrier = Pool.First (b => b.gameObject.activeSelf);
+			barrier.PauseAnimation (true);
+			Assert.Equal (0, barrier.m_SkeletonAnimation.timeScale);
+			barrier.PauseAnimation (false);
+			Assert.Equal (1, barrier.m_SkeletonAnimation.timeScale);
+		}
 	}
 }
