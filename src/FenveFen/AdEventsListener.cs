@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using AdmobAdLib;
 
 namespace FenveFen
 {
@@ -54,25 +55,26 @@ namespace FenveFen
             AdsInterop.OnRewardedEvent      -= AdsInterop_OnRewardedEvent;
         }
 
-        //Unity events from ad_plugins
+        //Unity events from ad_plugins, which may report from their own thread: the status is kept
+        //and announced on the main thread
         void AdsInterop_OnRewardedEvent(string net, bool available)
         {
-            AdEvent(net, EventSource.Rewarded, available);
+            UnityMainThreadDispatcher.Instance.Enqueue(() => AdEvent(net, EventSource.Rewarded, available));
         }
 
         void AdsInterop_OnNativeEvent(string net, bool available)
         {
-            AdEvent(net, EventSource.Native, available);
+            UnityMainThreadDispatcher.Instance.Enqueue(() => AdEvent(net, EventSource.Native, available));
         }
 
         void AdsInterop_OnInterEvent(string net, bool available)
         {
-            AdEvent(net, EventSource.Interstitial, available);
+            UnityMainThreadDispatcher.Instance.Enqueue(() => AdEvent(net, EventSource.Interstitial, available));
         }
 
         void AdsInterop_OnBannerEvent(string net, bool available)
         {
-            AdEvent(net, EventSource.Banner, available);
+            UnityMainThreadDispatcher.Instance.Enqueue(() => AdEvent(net, EventSource.Banner, available));
         }
 
         /// <summary>

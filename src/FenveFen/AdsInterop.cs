@@ -281,7 +281,8 @@ namespace FenveFen
         public static void BannerEvent(string net, bool available)
         {
             // Raised directly on the calling thread, unlike the state callbacks above, so handlers
-            // such as AdEventsListener run on whatever thread the plugin reports from.
+            // run on whatever thread the plugin reports from; AdEventsListener queues its work on
+            // the main thread.
             if (OnBannerEvent != null)
                 OnBannerEvent(net, available);
         }

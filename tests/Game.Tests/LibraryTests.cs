@@ -93,15 +93,21 @@ namespace Game.Tests
 		{
 			Start ("Menu");
 			var listener = AdEventsListener.Instance;
+			int main = Environment.CurrentManagedThreadId;
 			var heard = new List<string> ();
-			Action<string, AdEventsListener.EventSource, bool> hear = (n, s, a) => heard.Add (n + " " + s + " " + a);
+			Action<string, AdEventsListener.EventSource, bool> hear = (n, s, a) => heard.Add (n + " " + s + " " + a + (Environment.CurrentManagedThreadId == main ? "" : " off main"));
 			AdEventsListener.OnAdEvent += hear;
 			Assert.False (listener.GetSrcReady (AdEventsListener.EventSource.Banner));
-			Ads.BannerEvent ("admob", false);
-			Ads.BannerEvent ("unity", true);
-			Ads.InterstitialEvent ("admob", true);
-			Ads.RewardedEvent ("admob", false);
-			Ads.NativeEvent ("unity", true);
+			// The plug-in reports from its own thread; the listener takes the reports in on the next frame.
+			Task.Run (() => {
+				Ads.BannerEvent ("admob", false);
+				Ads.BannerEvent ("unity", true);
+				Ads.InterstitialEvent ("admob", true);
+				Ads.RewardedEvent ("admob", false);
+				Ads.NativeEvent ("unity", true);
+			}).Wait ();
+			Assert.Empty (heard);
+			Engine.Frame ();
 			AdEventsListener.OnAdEvent -= hear;
 			Assert.True (listener.GetSrcReady (AdEventsListener.EventSource.Banner));
 			Assert.True (listener.GetSrcReady (AdEventsListener.EventSource.Interstitial));
@@ -118,6 +124,7 @@ namespace Game.Tests
 			Assert.Null (UnityEngine.Object.FindObjectsOfType<AdEventsListener> ().SingleOrDefault (l => l != listener));
 			Assert.Same (listener, AdEventsListener.Instance);
 			Ads.BannerEvent ("unity", false);
+			Engine.Frame ();
 			Assert.False (listener.GetSrcReady (AdEventsListener.EventSource.Banner));
 			Assert.Equal (2, listener.GetAdReady (AdEventsListener.EventSource.Banner).Count);
 		}
