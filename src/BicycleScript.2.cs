@@ -66,8 +66,8 @@ public partial class BicycleScript : MonoBehaviour {
 		if(ArcadeController.Instance != null){
 			isMove = true;
 		}
-		// The delay gives the renderers time to create their materials. Fade and Update cannot be
-		// used before it ends, since the list and slot array are still null.
+		// The delay gives the renderers time to create their materials; a Fade that comes first
+		// loads the list and slot array itself.
 		Invoke("LoadAllMaterials", 0.5f);
 		Invoke("LoadAllSlots", 0.5f);
 
@@ -328,6 +328,10 @@ public partial class BicycleScript : MonoBehaviour {
 	public void Fade(){
 		if(m_Bicycle == null){
 			MyStart();
+		}
+		if(m_AllMaterials == null){
+			LoadAllMaterials();
+			LoadAllSlots();
 		}
 		playerFade = DOTween.Sequence();
 		// Three loops of a 0.85 s dip and recovery, so the flash lasts about 2.55 s and ends fully

@@ -173,6 +173,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HitRightAtTheStartFlashesTheRider ()
+		{
+			Ride ();
+			Material frame = Rider.FindChild ("Bicycle").GetComponent<MeshRenderer> ().materials [0];
+			A.BarrierDetected ("Rock");
+			Run (0.3f);
+			Assert.True (frame.color.a < 1);
+		}
+
+		[Fact]
 		public void TwoHitsWithinShakeShrinkBothLostLives ()
 		{
 			Ride ();
