@@ -219,21 +219,24 @@ public class PlayerParams : MonoBehaviour
 			}
 
             // Catch-up speed for opponents behind the player, e.g. 16 units behind gives
-            // acceleration 1.5, and 2 units behind gives 0. This overwrites the value set by the
-            // velocityChange block above.
+            // acceleration 1.5, and 2 units behind gives 0. It waits while the velocityChange
+            // block above lets its own acceleration run down.
             dist = RunnerController.Instance.GetPlayerTransform().position.x-playerTransform.position.x;
-            if (dist>15)
+            if (!velocityChange)
             {
-                acceleration = 1.5f;
-            }else if (dist>7)
-            {
-                acceleration = 1;
-            }else if (dist>3)
-            {
-                acceleration = 0.3f;
-            }else
-            {
-                acceleration = 0;
+                if (dist>15)
+                {
+                    acceleration = 1.5f;
+                }else if (dist>7)
+                {
+                    acceleration = 1;
+                }else if (dist>3)
+                {
+                    acceleration = 0.3f;
+                }else
+                {
+                    acceleration = 0;
+                }
             }
 
 			// Random jump when the bike is not tilted too far and Time.time modulo randomJump
@@ -394,6 +397,7 @@ public class PlayerParams : MonoBehaviour
 				// except in the special mode.
 				motortmp.maxMotorTorque = RunnerController.Instance.GetMode() ? 12f : (opponent? UnityEngine.Random.Range(11.5f, 12.5f) : 12f);
 			}
+			Motors[0].motor = motortmp;
 
             if (SpriteOrderer != null) 
             {
@@ -487,7 +491,7 @@ public class PlayerParams : MonoBehaviour
                 // Opponent jump sounds play only within the camera view plus a 2-unit margin on
                 // each side.
                 tmpv3.x = RunnerController.Instance.ActionCam.position.x + GetScreen.width / 2 + 2;
-                tmpv3.y = tmpv3.x - GetScreen.width - 2;
+                tmpv3.y = tmpv3.x - GetScreen.width - 4;
 
                 if (playerTransform.position.x > tmpv3.y && playerTransform.position.x < tmpv3.x) {
                    AudioController.PlaySound(jumpSound, AudioController.StreamGroup.FX, -1, false, 1f);
@@ -526,7 +530,7 @@ public class PlayerParams : MonoBehaviour
 		rigidbody_component.AddForce(tmpv3);
 
         tmpv3.x = RunnerController.Instance.ActionCam.position.x + GetScreen.width/2  + 2;
-        tmpv3.y = tmpv3.x - GetScreen.width - 2;
+        tmpv3.y = tmpv3.x - GetScreen.width - 4;
 
         if (selfSound != null)
         {
@@ -602,9 +606,8 @@ public class PlayerParams : MonoBehaviour
         // jumps within 15 units of the finish.
         if ((random && playerTransform.rotation.z > -0.2f) || !random) {
             if (playerTransform.position.x < RunnerController.Instance.FinishF.position.x - 15f) {
-                // The integer Range with (-1, 1) yields only −1 or 0, so the flip direction always
-                // goes through the non-positive branch.
-                Jump(UnityEngine.Random.Range(-1, 1));
+                // A random xPos in -1..1 picks the flip direction.
+                Jump(UnityEngine.Random.Range(-1f, 1f));
                 // Only a value of 9 out of 0..9 chains another jump, a 10% chance.
                 if ((random && UnityEngine.Random.Range(0, 10) > 8)) {
                     TweensToKill.Add(DOVirtual.DelayedCall(0.2f, () => 
@@ -629,7 +632,7 @@ public class PlayerParams : MonoBehaviour
     /// </summary>
     public void Release()
     {
-        if (!inactive)
+        if (!inactive && SpriteOrderer != null)
         {
             SpriteOrderer.ChangeOrder(opponent, true);
         }

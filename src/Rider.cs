@@ -57,9 +57,7 @@ public class Test : MonoBehaviour{
 		} else {
 			for (int i = 0; i < _materials.Length; i++) {
 				_materials [i].SetColor ("_Color", new Color (1f, 1f, 1f, 0f));
-				// The fade-in takes 1 s, yet the next fade-out starts after 0.4 s, so this tween
-				// is cut short.
-				_materials [i].DOColor (Color.white, 1f).SetEase (Ease.Linear);
+				_materials [i].DOColor (Color.white, 0.4f).SetEase (Ease.Linear);
 			}
 		}
 		yield return new WaitForSeconds (0.4f);

@@ -678,9 +678,10 @@ public class RunnerController : MonoBehaviour {
 
             ActiveBackground = (ActiveBackground + 1) % Backgrounds.Length;
         }
-        // A new sprite is picked only in frames where the camera x lands within 0.01 past a
-        // multiple of 30. The new sprite shows on the next recycled background.
-        if(ActionCam.position.x % backChangeInteval < 0.01)
+        // A new sprite is picked once as the camera x passes a multiple of 30: the window is the
+        // camera's step this frame (tmpf, from MoveBackground). The new sprite shows on the next
+        // recycled background.
+        if(ActionCam.position.x % backChangeInteval < tmpf)
             if(ActionCam.position.x > 0)
                 SpriteChange();
     }
