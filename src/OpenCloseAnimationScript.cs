@@ -22,9 +22,14 @@ public class OpenCloseAnimationScript : MonoBehaviour
 	{
 		m_SkeletonAnimation = gameObject.GetComponent<SkeletonAnimation>();
 
-        if (m_SkeletonAnimation == null || m_SkeletonAnimation.state == null)
+        if (m_SkeletonAnimation == null)
         {
             return;
+        }
+        // The state is null before the skeleton has initialised, and the handler below needs it.
+        if (m_SkeletonAnimation.state == null)
+        {
+            m_SkeletonAnimation.Initialize(false);
         }
 
         m_SkeletonAnimation.state.End += OnEnd;
@@ -34,7 +39,11 @@ public class OpenCloseAnimationScript : MonoBehaviour
 
 	private void OnDisable()
 	{
-		m_SkeletonAnimation.state.End -= OnEnd;
+		StopAllCoroutines();
+		if (m_SkeletonAnimation != null)
+		{
+			m_SkeletonAnimation.state.End -= OnEnd;
+		}
 	}
 
 	private void OnEnd(TrackEntry trackEntry)
