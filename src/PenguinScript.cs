@@ -29,8 +29,12 @@ public class PenguinScript : MonoBehaviour
 
 	void OnDisable ()
 	{
+		if(m_SkeletonAnimation == null || m_SkeletonAnimation.state == null)
+			return;
+
 		m_SkeletonAnimation.state.ClearTrack(0);
 		StopAllCoroutines();
+		m_SkeletonAnimation.transform.DOKill();
 	}
 
 	IEnumerator Play (float timer)

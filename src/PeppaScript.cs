@@ -48,6 +48,7 @@ public class PeppaScript : MonoBehaviour
 	private void OnDisable()
 	{
 		StopAllCoroutines();
+		m_SkeletonAnimation.transform.DOKill();
 		m_SkeletonAnimation.state.End -= OnEnd;
 	}
 
@@ -91,9 +92,8 @@ public class PeppaScript : MonoBehaviour
 					m_SkeletonAnimation.transform.localScale = new Vector3(-m_SkeletonAnimation.transform.localScale.x,
 						m_SkeletonAnimation.transform.localScale.y, m_SkeletonAnimation.transform.localScale.z);
 
-					// A tween can finish after the object is disabled, and StartCoroutine on an
-					// inactive object throws.
-					if (gameObject.activeSelf)
+					// StartCoroutine on an object that is inactive in its hierarchy throws.
+					if (gameObject.activeInHierarchy)
 					{
 						StartCoroutine(MoveToLog(Random.Range(m_StartTimerMin, m_StartTimerMax)));
 					}

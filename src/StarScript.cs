@@ -42,8 +42,10 @@ public class StarScript : MonoBehaviour
 
     private void OnDisable()
     {
-        // Pending waits stop when the camera deactivates the star; OnEnable starts a fresh cycle.
+        // Pending waits and tweens stop when the camera deactivates the star; OnEnable starts a
+        // fresh cycle.
         StopAllCoroutines();
+        gameObject.transform.DOKill();
     }
 
     IEnumerator Flash(float timer)
@@ -63,7 +65,7 @@ public class StarScript : MonoBehaviour
              {
                  // Starts a new cycle only while the star and its parent are active, since
                  // coroutines cannot start on an inactive object.
-                 if (transform.parent.gameObject.activeSelf && gameObject.activeSelf)
+                 if (transform.parent.gameObject.activeInHierarchy && gameObject.activeInHierarchy)
                  {
                      StartCoroutine(Flash(Random.Range(minTimer, maxTimer)));
                  }

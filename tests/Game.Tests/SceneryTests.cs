@@ -198,6 +198,45 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SwitchedOffMidWalkThePenguinAndTheCookComeBackAtRest ()
+		{
+			Map ();
+			Camera (55);
+			var penguin = Find<PenguinScript> ();
+			while (penguin.transform.localPosition == penguin.m_StartPosition.localPosition)
+				Engine.Frame ();
+			Camera (20);
+			Camera (55);
+			Vector3 at = penguin.transform.localPosition;
+			Run (2);
+			Near (at, penguin.transform.localPosition);
+
+			var peppa = Find<PeppaScript> ();
+			var cook = peppa.m_SkeletonAnimation.transform;
+			while (cook.localPosition == peppa.m_StartPosition.localPosition)
+				Engine.Frame ();
+			Camera (20);
+			Camera (55);
+			Run (5);
+			Near (peppa.m_StartPosition.localPosition, cook.localPosition);
+		}
+
+		[Fact]
+		public void AChestWhoseSkeletonWakesAfterItsScriptStillOpens ()
+		{
+			Map ();
+			var chest = new GameObject ("LateChest");
+			chest.SetActive (false);
+			chest.AddComponent<OpenCloseAnimationScript> ();
+			chest.AddComponent<SkeletonAnimation> ();
+			chest.SetActive (true);
+			var ends = Ends ("LateChest");
+			Run (11.5f);
+			Assert.Contains ("ChestOpening", ends ());
+			chest.SetActive (false);
+		}
+
+		[Fact]
 		public void LightsAndFloatersTweenInTheirRanges ()
 		{
 			Map ();
