@@ -56,7 +56,8 @@ public class ButtonArrowScript : MonoBehaviour
 				if (!isTap && DataScript.Instance.isTutorial) {
 						isTap = true;
 						TutorialScript.Instance.Init (null, 0, "Tap");
-						MapController.Instance.ChoiceTypeOfGameTutorial ();
+						if (MapController.Instance != null)
+								MapController.Instance.ChoiceTypeOfGameTutorial ();
 				}
 		}
 }

@@ -22,6 +22,11 @@ public class GlowScript : MonoBehaviour
         MyStart();
     }
 
+    private void OnDisable()
+    {
+        StopAllCoroutines();
+    }
+
     IEnumerator ChangeColor(SpriteRenderer _spriterenderer, float _value, float _timer, bool direction)
     {
         if (direction)

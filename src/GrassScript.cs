@@ -30,7 +30,7 @@ public class GrassScript : MonoBehaviour
 
 	private void OnDisable()
 	{
-	    if (m_SkeletonAnimation != null)
+	    if (m_SkeletonAnimation != null && m_SkeletonAnimation.state != null)
 	    {
             m_SkeletonAnimation.state.End -= OnEnd;
         }

@@ -39,6 +39,9 @@ public class GreenYarangaScript : MonoBehaviour
 	void OnDisable ()
 	{
 		StopAllCoroutines();
+		if(m_Peppa == null || m_Peppa.state == null)
+			return;
+
 		m_Peppa.state.ClearTrack(0);
 		m_Peppa.state.Event -= OnEvent;
 		m_Peppa.state.End -= OnEnd;

@@ -27,6 +27,9 @@ public class IceScript : MonoBehaviour
 
 	void OnDisable ()
 	{
+		if(m_SkeletonAnimation == null || m_SkeletonAnimation.state == null)
+			return;
+
 		m_SkeletonAnimation.state.End -= OnEnd;
 	}
 

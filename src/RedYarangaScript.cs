@@ -36,6 +36,9 @@ public class RedYarangaScript : MonoBehaviour
 
 	void OnDisable ()
 	{
+		if(m_Cat == null || m_Cat.state == null)
+			return;
+
 		m_Cat.state.ClearTrack(0);
 		StopAllCoroutines();
 		m_Cat.state.Event -= OnEvent;

@@ -30,6 +30,12 @@ public class SimpleAnimationScript : MonoBehaviour
 
 	private void OnDisable()
 	{ 
+		StopAllCoroutines();
+        if (m_SkeletonAnimation == null || m_SkeletonAnimation.state == null)
+        {
+            return;
+        }
+
         m_SkeletonAnimation.state.End -= OnEnd;
 	}
 

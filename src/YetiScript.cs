@@ -27,6 +27,9 @@ public class YetiScript : MonoBehaviour
 	void OnDisable ()
 	{
 		StopAllCoroutines();
+		if(m_SkeletonAnimation == null || m_SkeletonAnimation.state == null)
+			return;
+
 		m_SkeletonAnimation.state.End -= OnEnd;
 		m_SkeletonAnimation.state.ClearTrack(0);
 	}
