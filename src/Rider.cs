@@ -3,7 +3,7 @@ using System.Collections;
 using Spine.Unity;
 using Spine;
 using DG.Tweening;
-public class Controller : MonoBehaviour {
+public class Rider : MonoBehaviour {
 	public SkeletonAnimation m_Bicycle;
 	public SkeletonAnimation m_Rider;
 	public SkeletonAnimation m_Wheel;
@@ -19,14 +19,14 @@ public class Controller : MonoBehaviour {
 		Invoke ("AddScript", 1);
 	}
 	void AddScript(){
-		m_Bicycle.gameObject.AddComponent<Test> ();
-		m_Rider.gameObject.AddComponent<Test2> ();
-		m_Wheel.gameObject.AddComponent<Test> ();
-		m_FronyPedal.gameObject.AddComponent<Test> ();
-		m_BackPedal.gameObject.AddComponent<Test> ();
-		m_LeftHand.gameObject.AddComponent<Test> ();
-		m_LeftLeg.gameObject.AddComponent<Test> ();
-		m_RightLeg.gameObject.AddComponent<Test> ();
+		m_Bicycle.gameObject.AddComponent<MaterialFadeScript> ();
+		m_Rider.gameObject.AddComponent<SlotFadeScript> ();
+		m_Wheel.gameObject.AddComponent<MaterialFadeScript> ();
+		m_FronyPedal.gameObject.AddComponent<MaterialFadeScript> ();
+		m_BackPedal.gameObject.AddComponent<MaterialFadeScript> ();
+		m_LeftHand.gameObject.AddComponent<MaterialFadeScript> ();
+		m_LeftLeg.gameObject.AddComponent<MaterialFadeScript> ();
+		m_RightLeg.gameObject.AddComponent<MaterialFadeScript> ();
 	}
 }
 
@@ -34,10 +34,10 @@ public class Controller : MonoBehaviour {
 /// Loops the renderer's materials between opaque and clear every 0.4 s, reapplying them if the
 /// renderer swaps its materials.
 /// </summary>
-public class Test : MonoBehaviour{
+public class MaterialFadeScript : MonoBehaviour{
 	Material[] _materials;
 	Material material;
-	bool b;
+	bool found;
 	// Use this for initialization
 	void Start () {
 		// The materials accessor returns instance copies, which these fades then drive.
@@ -64,12 +64,12 @@ public class Test : MonoBehaviour{
 		StartCoroutine (DoFade(!f));
 	}
 	void Update(){
-		b = false;
+		found = false;
 		for (int i = 0; i < _materials.Length; i++) {
 			if (this.gameObject.GetComponent<MeshRenderer>().material == _materials[i])
-				b = true;
+				found = true;
 		}
-		if (!b) {
+		if (!found) {
 			this.gameObject.GetComponent<MeshRenderer>().materials = _materials;
 		}
 	}

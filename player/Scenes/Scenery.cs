@@ -149,15 +149,15 @@ namespace Player
 			}
 			parts [1].skeletonDataAsset.slotNames.AddRange (new[] { "body", "head" });
 			Build.Obj ("point", parts [1].transform);
-			var controller = rig.AddComponent<Controller> ();
-			controller.m_Bicycle = parts [0];
-			controller.m_Rider = parts [1];
-			controller.m_Wheel = parts [2];
-			controller.m_FronyPedal = parts [3];
-			controller.m_BackPedal = parts [4];
-			controller.m_LeftHand = parts [5];
-			controller.m_LeftLeg = parts [6];
-			controller.m_RightLeg = parts [7];
+			var rider = rig.AddComponent<Rider> ();
+			rider.m_Bicycle = parts [0];
+			rider.m_Rider = parts [1];
+			rider.m_Wheel = parts [2];
+			rider.m_FronyPedal = parts [3];
+			rider.m_BackPedal = parts [4];
+			rider.m_LeftHand = parts [5];
+			rider.m_LeftLeg = parts [6];
+			rider.m_RightLeg = parts [7];
 		}
 
 		/// <summary>The cook's skeleton and the points of her round, facing as she comes home (so every round is alike).</summary>

@@ -332,8 +332,8 @@ namespace Game.Tests
 		{
 			Start ("Arcade");
 			Run (1.1f);
-			var rig = Find<Controller> ();
-			Assert.Equal (7, rig.GetComponentsInChildren<Test> ().Length);
+			var rig = Find<Rider> ();
+			Assert.Equal (7, rig.GetComponentsInChildren<MaterialFadeScript> ().Length);
 			var slots = rig.m_Rider.skeleton.Slots.Items;
 			var material = rig.m_Wheel.GetComponent<MeshRenderer> ().material;
 			float low = 1, high = 0, slotLow = 1, slotHigh = 0;

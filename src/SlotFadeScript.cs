@@ -8,19 +8,18 @@ using Spine;
 /// Pulses the alpha of every skeleton slot by moving the "point" child between x 0 and 1 and
 /// reading its x back as alpha.
 /// </summary>
-public class Test2 : MonoBehaviour {
+public class SlotFadeScript : MonoBehaviour {
 
 	private SkeletonAnimation m_SkeletonAnimation;
 	private Slot[] m_Slots;
 
-	private Transform t;
-	private float f;
+	private Transform m_Point;
 
 	void Start () {
 		m_SkeletonAnimation = gameObject.GetComponent<SkeletonAnimation>();
 		m_Slots = m_SkeletonAnimation.skeleton.Slots.Items;
 		Debug.Log(m_Slots.Length);
-		t = gameObject.transform.FindChild("point");
+		m_Point = gameObject.transform.FindChild("point");
 		StartCoroutine(DoFade(true));
 		
 	}
@@ -32,12 +31,12 @@ public class Test2 : MonoBehaviour {
 	IEnumerator DoFade(bool f){
 		if(f){
 			for (int i = 0; i < m_Slots.Length; i++) {
-				t.DOMoveX(0f, 0.4f).SetEase(Ease.Linear);
+				m_Point.DOMoveX(0f, 0.4f).SetEase(Ease.Linear);
 			}
 		}
 		else{
 			for (int i = 0; i < m_Slots.Length; i++) {
-				t.DOMoveX(1f, 0.4f).SetEase(Ease.Linear);
+				m_Point.DOMoveX(1f, 0.4f).SetEase(Ease.Linear);
 			}
 		}
 		yield return new WaitForSeconds(0.4f);
@@ -49,7 +48,7 @@ public class Test2 : MonoBehaviour {
 		for (int i = 0; i < m_Slots.Length; i++) {
 			// Alpha is taken straight from world x, so it only stays in 0..1 while the point is
 			// parented at the origin.
-			m_Slots[i].SetColor( new Color( 1f, 1f, 1f, t.position.x ));
+			m_Slots[i].SetColor( new Color( 1f, 1f, 1f, m_Point.position.x ));
 		}
 	}
 
