@@ -55,7 +55,7 @@ public class CloudsControler : MonoBehaviour {
         if (!defaultPos)
             pos = obj.transform.position;
 
-        GameObject newObj = Instantiate(obj, pos, Quaternion.identity) as GameObject;
+        GameObject newObj = Instantiate(obj, pos, Quaternion.identity);
         newObj.transform.parent = ParentObj;
 
         return newObj;

@@ -153,8 +153,8 @@ public class DataScript : MonoBehaviour {
             m_CharacterID = PlayerPrefs.GetInt("Character", 0);
             m_Gender = PlayerPrefs.GetInt("Gender", 0);
             // Tutorial is on until key "Tutorial" holds a non-zero value.
-            isTutorial = (PlayerPrefs.GetInt ("Tutorial", 0) == 0) ? true : false;
-            isNewBicycle = (PlayerPrefs.GetInt("NewBicycle", 0) == 0) ? false : true;
+            isTutorial = PlayerPrefs.GetInt ("Tutorial", 0) == 0;
+            isNewBicycle = PlayerPrefs.GetInt("NewBicycle", 0) != 0;
         }
     }
 

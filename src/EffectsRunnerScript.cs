@@ -68,9 +68,9 @@ public class EffectsRunnerScript : MonoBehaviour {
         ListGOForSp3 = new GameObject[MountainPrefab.Length];
 
         for (int i = 0; i < ListGOForSp1.Length; i++) {
-            ListGOForSp1[i] = (GameObject)Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp3[i] = (GameObject)Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp3[i] = Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
 
             ListGOForSp1[i].SetActive(false); ListGOForSp2[i].SetActive(false); ListGOForSp3[i].SetActive(false);
 
@@ -106,9 +106,9 @@ public class EffectsRunnerScript : MonoBehaviour {
         ListGOForSp3 = new GameObject[DesertPrefab.Length];
 
         for (int i = 0; i < ListGOForSp1.Length; i++) {
-            ListGOForSp1[i] = (GameObject)Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp3[i] = (GameObject)Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp3[i] = Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
 
             ListGOForSp1[i].SetActive(false); ListGOForSp2[i].SetActive(false); ListGOForSp3[i].SetActive(false);
             m_SP1.gameObject.SetActive(false); m_SP2.gameObject.SetActive(false); m_SP3.gameObject.SetActive(false);
@@ -139,9 +139,9 @@ public class EffectsRunnerScript : MonoBehaviour {
         ListGOForSp3 = new GameObject[MarsPrefab.Length];
 
         for (int i = 0; i < ListGOForSp1.Length; i++) {
-            ListGOForSp1[i] = (GameObject)Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp3[i] = (GameObject)Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp3[i] = Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
 
             ListGOForSp1[i].SetActive(false); ListGOForSp2[i].SetActive(false); ListGOForSp3[i].SetActive(false);
             m_SP1.gameObject.SetActive(false); m_SP2.gameObject.SetActive(false); m_SP3.gameObject.SetActive(false);
@@ -176,9 +176,9 @@ public class EffectsRunnerScript : MonoBehaviour {
         ListGOForSp3 = new GameObject[ForestPrefab.Length];
 
         for (int i = 0; i < ListGOForSp1.Length; i++) {
-            ListGOForSp1[i] = (GameObject)Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp3[i] = (GameObject)Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp3[i] = Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
 
             ListGOForSp1[i].SetActive(false); ListGOForSp2[i].SetActive(false); ListGOForSp3[i].SetActive(false);
             m_SP1.gameObject.SetActive(false); m_SP2.gameObject.SetActive(false); m_SP3.gameObject.SetActive(false);
@@ -210,9 +210,9 @@ public class EffectsRunnerScript : MonoBehaviour {
         ListGOForSp3 = new GameObject[WinterPrefab.Length];
 
         for (int i = 0; i < ListGOForSp1.Length; i++) {
-            ListGOForSp1[i] = (GameObject)Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp3[i] = (GameObject)Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp3[i] = Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
 
             ListGOForSp1[i].SetActive(false); ListGOForSp2[i].SetActive(false); ListGOForSp3[i].SetActive(false);
             m_SP1.gameObject.SetActive(false); m_SP2.gameObject.SetActive(false); m_SP3.gameObject.SetActive(false);

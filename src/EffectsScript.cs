@@ -118,8 +118,8 @@ public class EffectsScript : MonoBehaviour
         ListGOForSp2 = new GameObject[MountainPrefab.Length];
         for (int i = 0; i < ListGOForSp1.Length; i++)
         {
-            ListGOForSp1[i] = (GameObject)Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(MountainPrefab[i], Vector3.zero, Quaternion.identity);
         }
         Config();
        
@@ -135,8 +135,8 @@ public class EffectsScript : MonoBehaviour
         ListGOForSp2 = new GameObject[DesertPrefab.Length];
         for (int i = 0; i < ListGOForSp1.Length; i++)
         {
-            ListGOForSp1[i] = (GameObject)Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(DesertPrefab[i], Vector3.zero, Quaternion.identity);
         }
         Config();
         
@@ -152,8 +152,8 @@ public class EffectsScript : MonoBehaviour
         ListGOForSp2 = new GameObject[MarsPrefab.Length];
         for (int i = 0; i < ListGOForSp1.Length; i++)
         {
-            ListGOForSp1[i] = (GameObject)Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(MarsPrefab[i], Vector3.zero, Quaternion.identity);
         }
         Config();
     }
@@ -168,8 +168,8 @@ public class EffectsScript : MonoBehaviour
         ListGOForSp2 = new GameObject[ForestPrefab.Length];
         for (int i = 0; i < ListGOForSp1.Length; i++)
         {
-            ListGOForSp1[i] = (GameObject)Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(ForestPrefab[i], Vector3.zero, Quaternion.identity);
         }
         Config();
     }
@@ -184,8 +184,8 @@ public class EffectsScript : MonoBehaviour
         ListGOForSp2 = new GameObject[WinterPrefab.Length];
         for (int i = 0; i < ListGOForSp1.Length; i++)
         {
-            ListGOForSp1[i] = (GameObject)Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
-            ListGOForSp2[i] = (GameObject)Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp1[i] = Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
+            ListGOForSp2[i] = Instantiate(WinterPrefab[i], Vector3.zero, Quaternion.identity);
         }
         Config();
     }

@@ -16,7 +16,7 @@ public class MapFlightStoneScript : MonoBehaviour
     private void Start()
     {
         m_Speed = Random.Range(m_MinSpeed,m_MaxSpeed);
-        Action((Random.value > 0.5f) ? true : false) ;
+        Action(Random.value > 0.5f);
     }
 
     private void Action(bool direction)

@@ -79,10 +79,10 @@ public class PromoBicycleScript : MonoBehaviour
 		/// </summary>
 		void ChekMove (Vector2 target)
 		{
-				if (lastDistance == Vector2.Distance ((Vector2)transform.position, target)) {
+				if (lastDistance == Vector2.Distance (transform.position, target)) {
 						count++;
 				} else {
-						lastDistance = Vector2.Distance ((Vector2)transform.position, target);
+						lastDistance = Vector2.Distance (transform.position, target);
 						count = 0;
 				}
 		}

@@ -389,8 +389,8 @@ public class RunnerController : MonoBehaviour {
             List<Sprite> tmpSprites = new List<Sprite>();
             for (int i = 0; i < players.Length; i++)
             {
-                active = i == playerID ? false : true;
-                inactive = i == inactivePlayer ? true : false;
+                active = i != playerID;
+                inactive = i == inactivePlayer;
                 if (active == false)
                 {
                     Debug.Log(players[i].name);
@@ -819,7 +819,7 @@ public class RunnerController : MonoBehaviour {
             if(!defaultPos) {
                 pos = obj.transform.position;
             }
-            tmpObj = Instantiate(obj, pos, Quaternion.identity) as GameObject;
+            tmpObj = Instantiate(obj, pos, Quaternion.identity);
             tmpObj.transform.SetParent(self.transform);
         }
         else

@@ -199,14 +199,14 @@ namespace Alrelix
 
         private void Load()
         {
-            m_TextAsset = (TextAsset) Resources.Load("Points", typeof(TextAsset)) as TextAsset;
+            m_TextAsset = Resources.Load("Points", typeof(TextAsset)) as TextAsset;
             if (m_TextAsset == null)
             {
                 Debug.LogWarning("No file \"Sweets\" found");
                 return;
             }
             pointsList = JsonMapper.ToObject<List<Point>>(m_TextAsset.text);
-            m_TextAsset = (TextAsset) Resources.Load("Counts", typeof(TextAsset)) as TextAsset;
+            m_TextAsset = Resources.Load("Counts", typeof(TextAsset)) as TextAsset;
             countList = JsonMapper.ToObject<List<int>>(m_TextAsset.text);
 
             int start = 0;

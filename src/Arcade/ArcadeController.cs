@@ -170,7 +170,7 @@ namespace Arcade
         {
             if (!defaultPos)
                 pos = obj.transform.position;
-            var result = Instantiate(obj, pos, Quaternion.identity) as GameObject;
+            var result = Instantiate(obj, pos, Quaternion.identity);
             result.transform.SetParent(self.transform);
             return result;
         }
@@ -395,7 +395,7 @@ namespace Arcade
         /// </summary>
         private void InitBariersPrefab()
         {
-            switch ((int)DataScript.Instance.m_LocationID)
+            switch (DataScript.Instance.m_LocationID)
             {
                 case 0:
                     locationID = 1;

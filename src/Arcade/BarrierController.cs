@@ -78,7 +78,7 @@ namespace Arcade
 				anim = this.gameObject.GetComponent<Animator> (); 
 				// fetching the correspondent renderer, which the first pulse scales
 				rend = this.GetComponentInChildren<SpriteRenderer>();
-				ActionAnimation (Random.value > 0.5f ? true : false);
+				ActionAnimation (Random.value > 0.5f);
 			}
 			
 			if (tag.Equals("TreeHole")) {
@@ -99,7 +99,7 @@ namespace Arcade
 				scaleX = rend.transform.localScale.x;
 				scaleY = rend.transform.localScale.y;
 				timer = Random.Range (0.3f, 0.5f);
-				ActionAnimation (Random.value > 0.5f ? true : false);
+				ActionAnimation (Random.value > 0.5f);
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace Arcade
 			}
 			HitDetected (false);
 			// Starts a new pulse chain without killing any running one.
-			ActionAnimation (Random.value > 0.5f ? true : false);
+			ActionAnimation (Random.value > 0.5f);
 		}
 		public void HitDetected(bool param)
 		{
