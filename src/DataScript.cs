@@ -118,10 +118,9 @@ public class DataScript : MonoBehaviour {
         m_TimeLastChangeSong = float.MinValue;
 
         // The rate-us prompt is offered only after these level numbers.
-        List<int> test = new List<int>();
-        test.Add(3);
-        test.Add(8);
-        allowed_levels = test;
+        allowed_levels = new List<int>();
+        allowed_levels.Add(3);
+        allowed_levels.Add(8);
     }
 
     int m_LastSong;

@@ -77,12 +77,10 @@ public class GarageController : MonoBehaviour {
                 TutorialScript.Instance.Init(m_RightPosition.position, 5, "Tap");
             }
 
-            string sound = "hp-8";
             // PlaySound returns a length that schedules the second voice line 0.2 s after the
             // first.
-            DG.Tweening.DOVirtual.DelayedCall(AudioController.PlaySound(sound, AudioController.StreamGroup.VOICE, 1f, false, 1f) + 0.2f, () => {
-                sound = "hp-9";
-                AudioController.PlaySound(sound, AudioController.StreamGroup.VOICE, 1f, false, 1f);
+            DG.Tweening.DOVirtual.DelayedCall(AudioController.PlaySound("hp-8", AudioController.StreamGroup.VOICE, 1f, false, 1f) + 0.2f, () => {
+                AudioController.PlaySound("hp-9", AudioController.StreamGroup.VOICE, 1f, false, 1f);
             });
 		}
 	}
@@ -222,8 +220,7 @@ public class GarageController : MonoBehaviour {
                 {
                     AudioController.StopSound(AudioController.StreamGroup.VOICE);
                     TutorialScript.Instance.Init(m_ColorPanel.transform.FindChild("Color4").position, 5, "Tap");
-                    string sound = "hp-13";
-                    AudioController.PlaySound(sound, AudioController.StreamGroup.VOICE, 1f, false, 1f);
+                    AudioController.PlaySound("hp-13", AudioController.StreamGroup.VOICE, 1f, false, 1f);
                 });
             }
 

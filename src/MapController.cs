@@ -136,8 +136,7 @@ public class MapController : MonoBehaviour
         // Pointer alternates between the two mode buttons every 2 seconds until
         // StopTutorialForTypeGame runs.
         TutorialScript.Instance.Init(new Vector2(-1.496f, -0.866f),1,"Tap");
-        string sound = "hp-5";
-        AudioController.PlaySound(sound, AudioController.StreamGroup.VOICE);
+        AudioController.PlaySound("hp-5", AudioController.StreamGroup.VOICE);
         while (true)
         {
             yield return new WaitForSeconds(2);

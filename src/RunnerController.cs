@@ -572,18 +572,15 @@ public class RunnerController : MonoBehaviour {
 
                 if (order_bounds[i].HasValue)
                 {
-                    float? item = order_bounds[i];
                     // StopMove is called from 9 units short of the rider's slot, and the bound is
                     // cleared once the slot is reached. A cleared bound gives the rider zero speed
                     // in MovePlayers.
-                    if (item.HasValue && players[i].playerTransform.position.x >= (item.Value - 9)
-                    )
+                    if (order_bounds[i].HasValue && players[i].playerTransform.position.x >= (order_bounds[i].Value - 9))
                     {
                         players[i].StopMove();
                     }
 
-                    float? item2 = order_bounds[i];
-                    if (item2.HasValue && players[i].playerTransform.position.x >= item2.Value)
+                    if (order_bounds[i].HasValue && players[i].playerTransform.position.x >= order_bounds[i].Value)
                     {
                         order_bounds[i] = null;
                     }

@@ -215,8 +215,7 @@ public class SphereScript : MonoBehaviour {
             isRightClick = true;
             AudioController.StopSound(AudioController.StreamGroup.VOICE);
             TutorialScript.Instance.Init(GarageController.Instance.m_ColorButton.transform.position, 5, "Tap");
-            string sound = "hp-12";
-            AudioController.PlaySound(sound, AudioController.StreamGroup.VOICE, 1f, false, 1f);
+            AudioController.PlaySound("hp-12", AudioController.StreamGroup.VOICE, 1f, false, 1f);
         }
 		if(isCompliteMovementPlatform)
 		{

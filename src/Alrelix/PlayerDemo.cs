@@ -279,14 +279,11 @@ namespace Alrelix
                 Points.Add(t);
             }
 
-             string test = JsonMapper.ToJson(Points);
-
              // This writes into the project's Resources folder, which Load reads back as Points
              // and Counts.
-             File.WriteAllText(Application.dataPath + "/Resources/Points.txt", test);
+             File.WriteAllText(Application.dataPath + "/Resources/Points.txt", JsonMapper.ToJson(Points));
 
-           test = JsonMapper.ToJson(countList);
-           File.WriteAllText(Application.dataPath + "/Resources/Counts.txt",test);
+           File.WriteAllText(Application.dataPath + "/Resources/Counts.txt", JsonMapper.ToJson(countList));
         }
     }
 }

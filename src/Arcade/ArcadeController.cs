@@ -907,7 +907,7 @@ namespace Arcade
             // with speed: 18 to 30 at speed 10, 45 to 75 at speed 25.
             if ((minBarrierInterval + lastBarrier.position.x <= screenRightBound + minBarrierInterval / 2))
             {
-                List<Vector2> availableIndexes = new List<Vector2>();
+                List<Vector2> availableIndexes;
                 if (AreBarriersAvailable(out availableIndexes))
                 {
                     newBarrierPointX = UnityEngine.Random.Range(minBarrierInterval * (velocity / minVelocity) + lastBarrier.position.x,
