@@ -33,7 +33,7 @@ namespace Alrelix
 
         private double m_Distance;
 
-        private Vector3 p;
+        private Vector3 m_LastPosition;
 
         private List<Vector2> m_List;
 
@@ -41,7 +41,7 @@ namespace Alrelix
 
         private int index = 1;
 
-        private float k;
+        private float m_Slots;
 
         /// <summary>
         /// Target spacing between dots in world units. A segment 7.5 units long gets round(7.5 /
@@ -49,11 +49,11 @@ namespace Alrelix
         /// </summary>
         public double value = 0.75;
 
-        private double t1;
-        private double t2;
+        private double m_DistanceToLevel;
+        private double m_LastDistanceToLevel;
         private int    LeftIndex;
-        private int    RightIntex;
-        private int    count;
+        private int    RightIndex;
+        private int    step;
 
         private TextAsset       m_TextAsset;
         List<Point>             pointsList;
@@ -71,9 +71,9 @@ namespace Alrelix
                 m_AllPoints = new List<Vector2>();
                 countList   = new List<int>();
                 transform.position = m_Levels[(index - 1)].position;
-                // Seeding p with the start position stops the first frame from adding a jump to
-                // m_Distance.
-                p                  = transform.position;
+                // Seeding m_LastPosition with the start position stops the first frame from adding a
+                // jump to m_Distance.
+                m_LastPosition     = transform.position;
                 transform.FollowPath("First",1,FollowType.Once,FollowDirection.Forward).Log(true);
             }
             else
@@ -92,88 +92,89 @@ namespace Alrelix
         {
             if (isEditorMode)
             {
-                m_Distance += Distance(transform.position, p);
-                p          =  transform.position;
+                m_Distance += Distance(transform.position, m_LastPosition);
+                m_LastPosition = transform.position;
                 m_AllPoints.Add(transform.position);
                 if (index < m_Levels.Length)
                 {
-                    t1 = Distance(transform.position, m_Levels[index].position);
+                    m_DistanceToLevel = Distance(transform.position, m_Levels[index].position);
                 }
 
                 // A segment ends one frame past the closest approach to the next level: within 0.3
-                // of it, with the distance growing again. t2 holds the previous frame's distance.
-                if (t1 < .3 && t1 > t2)
+                // of it, with the distance growing again. m_LastDistanceToLevel holds the previous
+                // frame's distance.
+                if (m_DistanceToLevel < .3 && m_DistanceToLevel > m_LastDistanceToLevel)
                 {
-                    k = Mathf.RoundToInt((float) (m_Distance / value));
-                    if (k > 8)
+                    m_Slots = Mathf.RoundToInt((float) (m_Distance / value));
+                    if (m_Slots > 8)
                     {
-                        k--;
+                        m_Slots--;
                     }
-                    // Frames between neighbouring dots. k is a float, so this division is not
+                    // Frames between neighbouring dots. m_Slots is a float, so this division is not
                     // truncated before rounding.
-                    count = Mathf.RoundToInt(m_AllPoints.Count / k);
+                    step = Mathf.RoundToInt(m_AllPoints.Count / m_Slots);
                     // The two slots at the level markers get no dot. countList keeps each
                     // segment's dot count in the same order as m_List.
-                    k     -= 2;
-                    countList.Add((int)k);
+                    m_Slots -= 2;
+                    countList.Add((int)m_Slots);
 
-                    List<int> t = new List<int>();
-                    Debug.Log(k);
-                    // With an even k, dots straddle the middle frame, half a step either side. For
-                    // 200 frames, k = 8 and count = 20, the indices are 30, 50, 70, 90, 110, 130,
-                    // 150 and 170.
-                    if (k % 2 == 0)
+                    List<int> indices = new List<int>();
+                    Debug.Log(m_Slots);
+                    // With an even m_Slots, dots straddle the middle frame, half a step either side.
+                    // For 200 frames, m_Slots = 8 and step = 20, the indices are 30, 50, 70, 90, 110,
+                    // 130, 150 and 170.
+                    if (m_Slots % 2 == 0)
                     {
-                        LeftIndex  = m_AllPoints.Count / 2 - count / 2;
-                        RightIntex = m_AllPoints.Count / 2 + count / 2;
-                        for (int i = 0; i < k / 2; i++)
+                        LeftIndex  = m_AllPoints.Count / 2 - step / 2;
+                        RightIndex = m_AllPoints.Count / 2 + step / 2;
+                        for (int i = 0; i < m_Slots / 2; i++)
                         {
-                            t.Add(LeftIndex);
-                            LeftIndex -= count;
+                            indices.Add(LeftIndex);
+                            LeftIndex -= step;
                         }
 
                         // Reversing keeps the left-hand indices ascending, so the dots are saved
                         // in path order.
-                        t.Reverse();
+                        indices.Reverse();
 
-                        for (int i = 0; i < k / 2; i++)
+                        for (int i = 0; i < m_Slots / 2; i++)
                         {
-                            t.Add(RightIntex);
-                            RightIntex += count;
+                            indices.Add(RightIndex);
+                            RightIndex += step;
                         }
 
-                        for (int i = 0; i < t.Count; i++)
+                        for (int i = 0; i < indices.Count; i++)
                         {
-                            m_List.Add(m_AllPoints[t[i]]);
-                            Instantiate(m_Point, m_AllPoints[t[i]], Quaternion.identity);
+                            m_List.Add(m_AllPoints[indices[i]]);
+                            Instantiate(m_Point, m_AllPoints[indices[i]], Quaternion.identity);
                         }
                     }
                     else
                     {
-                        // With an odd k, one dot sits on the middle frame. Because k is a float, k
-                        // / 2 is not truncated, so for k = 7 each loop runs 3 times, giving 7
-                        // dots.
+                        // With an odd m_Slots, one dot sits on the middle frame. Because m_Slots is a
+                        // float, m_Slots / 2 is not truncated, so for m_Slots = 7 each loop runs 3
+                        // times, giving 7 dots.
                         LeftIndex = m_AllPoints.Count / 2;
-                        t.Add(LeftIndex);
-                        RightIntex = LeftIndex + count;
-                        LeftIndex  -= count;
-                        for (int i = 1; i < k / 2; i++)
+                        indices.Add(LeftIndex);
+                        RightIndex = LeftIndex + step;
+                        LeftIndex  -= step;
+                        for (int i = 1; i < m_Slots / 2; i++)
                         {
-                            t.Add(LeftIndex);
-                            LeftIndex -= count;
+                            indices.Add(LeftIndex);
+                            LeftIndex -= step;
                         }
 
-                        t.Reverse();
-                        for (int i = 1; i < k / 2; i++)
+                        indices.Reverse();
+                        for (int i = 1; i < m_Slots / 2; i++)
                         {
-                            t.Add(RightIntex);
-                            RightIntex += count;
+                            indices.Add(RightIndex);
+                            RightIndex += step;
                         }
 
-                        for (int i = 0; i < t.Count; i++)
+                        for (int i = 0; i < indices.Count; i++)
                         {
-                            m_List.Add(m_AllPoints[t[i]]);
-                            Instantiate(m_Point, m_AllPoints[t[i]], Quaternion.identity);
+                            m_List.Add(m_AllPoints[indices[i]]);
+                            Instantiate(m_Point, m_AllPoints[indices[i]], Quaternion.identity);
                         }
                     }
 
@@ -182,7 +183,7 @@ namespace Alrelix
                     m_AllPoints = new List<Vector2>();
                 }
 
-                t2 = t1;
+                m_LastDistanceToLevel = m_DistanceToLevel;
             }
         }
 
@@ -272,11 +273,11 @@ namespace Alrelix
             
             for (int i = 0; i < m_List.Count; i++)
             {
-                Point t = new Point();
-                t.x = m_List[i].x.ToString();
-                t.y = m_List[i].y.ToString();
+                Point point = new Point();
+                point.x = m_List[i].x.ToString();
+                point.y = m_List[i].y.ToString();
 
-                Points.Add(t);
+                Points.Add(point);
             }
 
              // This writes into the project's Resources folder, which Load reads back as Points
