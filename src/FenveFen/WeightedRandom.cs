@@ -26,37 +26,37 @@ namespace FenveFen
         /// </summary>
         private static int binary_search(float needle, float[] lookups)
         {
-            int direction = lookups.Length - 1;
-            int position = 0;
-            int prev_position = 0;
+            int high = lookups.Length - 1;
+            int low = 0;
+            int middle = 0;
 
             if (lookups.Length < 2)
             {
                 return 0;
             }
 
-            while (position < direction)
+            while (low < high)
             {
-                prev_position = (direction + position) / 2;
-                if (lookups[prev_position] < needle)
+                middle = (high + low) / 2;
+                if (lookups[middle] < needle)
                 {
-                    position = prev_position + 1;
+                    low = middle + 1;
                 }
-                else if (lookups[prev_position] > needle)
+                else if (lookups[middle] > needle)
                 {
-                    direction = prev_position - 1;
+                    high = middle - 1;
                 }
                 else
                 {
-                    return prev_position;
+                    return middle;
                 }
             }
-            if (position != direction)
+            if (low != high)
             {
-                return (prev_position);
+                return (middle);
             }
 
-            return (lookups[position] >= needle ? position : position + 1);
+            return (lookups[low] >= needle ? low : low + 1);
         }
 
         /// <summary>
