@@ -19,7 +19,7 @@ public class GoldDiggerScript : MonoBehaviour {
     private float m_Speed = 0.5f;
     private float m_StartX = 0.65f, m_MiddleX, m_FinishX = 1.0f;
     private float scale;
-    private float random;
+    private float duration;
 
 
     private void Start() {
@@ -59,21 +59,21 @@ public class GoldDiggerScript : MonoBehaviour {
             yield return new WaitForSeconds(0.05f);
             m_SkeletonAnimation.transform.localPosition = m_Start.localPosition;
 
-            random = UnityEngine.Random.Range(m_MinTimer, m_MaxTimer);
+            duration = UnityEngine.Random.Range(m_MinTimer, m_MaxTimer);
 
             // Scale and position tweens share one duration, so size grows in step with the move to
             // the middle.
-            m_SkeletonAnimation.transform.DOScaleX(-scale * m_MiddleX, random);
-            m_SkeletonAnimation.transform.DOScaleY(scale* m_MiddleX, random);
+            m_SkeletonAnimation.transform.DOScaleX(-scale * m_MiddleX, duration);
+            m_SkeletonAnimation.transform.DOScaleY(scale* m_MiddleX, duration);
 
 
-            m_SkeletonAnimation.transform.DOLocalMove(m_Middle.localPosition,   random, false).SetEase(Ease.Linear).OnComplete(delegate {
+            m_SkeletonAnimation.transform.DOLocalMove(m_Middle.localPosition,   duration, false).SetEase(Ease.Linear).OnComplete(delegate {
 
 
-                m_SkeletonAnimation.transform.DOScaleX(-scale * m_FinishX, random);
-                m_SkeletonAnimation.transform.DOScaleY(scale * m_FinishX, random);
+                m_SkeletonAnimation.transform.DOScaleX(-scale * m_FinishX, duration);
+                m_SkeletonAnimation.transform.DOScaleY(scale * m_FinishX, duration);
 
-                m_SkeletonAnimation.transform.DOLocalMove(m_Finish.localPosition, random, false).SetEase(Ease.Linear).OnComplete(delegate {
+                m_SkeletonAnimation.transform.DOLocalMove(m_Finish.localPosition, duration, false).SetEase(Ease.Linear).OnComplete(delegate {
                     // Each leg starts the next with the direction flipped, giving an endless
                     // back-and-forth walk.
                     StartCoroutine(StartMove(!direction));
@@ -86,10 +86,10 @@ public class GoldDiggerScript : MonoBehaviour {
             m_SkeletonAnimation.transform.localScale = new Vector2(scale * m_FinishX, scale * m_FinishX);
             yield return new WaitForSeconds(0.05f);
             m_SkeletonAnimation.transform.localPosition = m_Finish.localPosition;
-            random = UnityEngine.Random.Range(m_MinTimer, m_MaxTimer);
+            duration = UnityEngine.Random.Range(m_MinTimer, m_MaxTimer);
 
-            m_SkeletonAnimation.transform.DOScaleX(scale * m_MiddleX, random);
-            m_SkeletonAnimation.transform.DOScaleY(scale* m_MiddleX, random);
+            m_SkeletonAnimation.transform.DOScaleX(scale * m_MiddleX, duration);
+            m_SkeletonAnimation.transform.DOScaleY(scale* m_MiddleX, duration);
             
 
             // This leg draws its own random duration while the scale tween uses the earlier one,
@@ -97,8 +97,8 @@ public class GoldDiggerScript : MonoBehaviour {
             m_SkeletonAnimation.transform.DOLocalMove(m_Middle.localPosition, UnityEngine.Random.Range(m_MinTimer, m_MaxTimer), false).SetEase(Ease.Linear).OnComplete(delegate {
 
 
-                m_SkeletonAnimation.transform.DOScaleX(scale * m_StartX, random);
-                m_SkeletonAnimation.transform.DOScaleY(scale*m_StartX, random);
+                m_SkeletonAnimation.transform.DOScaleX(scale * m_StartX, duration);
+                m_SkeletonAnimation.transform.DOScaleY(scale*m_StartX, duration);
 
                 m_SkeletonAnimation.transform.DOLocalMove(m_Start.localPosition, UnityEngine.Random.Range(m_MinTimer, m_MaxTimer), false).SetEase(Ease.Linear).OnComplete(delegate {
                     StartCoroutine(StartMove(!direction));

@@ -8,7 +8,7 @@ public class MapFlightStoneScript : MonoBehaviour
     public float m_MinSpeed = 0.3f;
     public float m_MaxSpeed = 0.7f;
     private float m_Speed;
-    private float speed;
+    private float duration;
 
     /// <summary>
     /// Speed and first direction are random so the stones bob out of step.
@@ -25,13 +25,13 @@ public class MapFlightStoneScript : MonoBehaviour
         {
             // Duration equals distance over speed, keeping the speed constant, e.g. 1.5 units at
             // 0.5 gives 3 seconds.
-            speed = Mathf.Abs(transform.localPosition.y - m_MinY) / m_Speed;
-            transform.DOLocalMoveY(m_MinY, speed).SetEase(Ease.Linear).OnComplete(() => { Action(!direction); });
+            duration = Mathf.Abs(transform.localPosition.y - m_MinY) / m_Speed;
+            transform.DOLocalMoveY(m_MinY, duration).SetEase(Ease.Linear).OnComplete(() => { Action(!direction); });
         }
         else
         {
-            speed = Mathf.Abs(transform.localPosition.y - m_MaxY) / m_Speed;
-            transform.DOLocalMoveY(m_MaxY, speed).SetEase(Ease.Linear).OnComplete(() => { Action(!direction); });
+            duration = Mathf.Abs(transform.localPosition.y - m_MaxY) / m_Speed;
+            transform.DOLocalMoveY(m_MaxY, duration).SetEase(Ease.Linear).OnComplete(() => { Action(!direction); });
         }
     }
 }

@@ -16,7 +16,7 @@ public class ShamanRunnerScript : MonoBehaviour
 
 	public bool isScale; 
 	private float m_Speed = 0.5f;
-	private float speed;
+	private float duration;
 	private float max = 1.35f;
 	private float min = 0.7f;
 
@@ -72,15 +72,15 @@ public class ShamanRunnerScript : MonoBehaviour
 			transform.localScale = new Vector3(-1f, 1f, 1f);
 			// The duration is distance over m_Speed, so a distance of 2 at 0.5 takes 4 seconds and
 			// the pace stays fixed.
-			speed = Vector2.Distance (transform.localPosition,m_FinishPosition.localPosition) / m_Speed;
+			duration = Vector2.Distance (transform.localPosition,m_FinishPosition.localPosition) / m_Speed;
 			m_SkeletonAnimation.state.SetAnimation(0, "Walk", true);
 			if (isScale)
 			{
 				transform.localScale = new Vector3(-min, min, 1f);
-				transform.DOScaleX (-max, speed).SetEase(Ease.Linear);
-				transform.DOScaleY (max, speed).SetEase(Ease.Linear);
+				transform.DOScaleX (-max, duration).SetEase(Ease.Linear);
+				transform.DOScaleY (max, duration).SetEase(Ease.Linear);
 			}
-			transform.DOLocalMove(m_FinishPosition.localPosition, speed).SetEase(Ease.Linear).OnComplete(()=>
+			transform.DOLocalMove(m_FinishPosition.localPosition, duration).SetEase(Ease.Linear).OnComplete(()=>
 				{
 					m_SkeletonAnimation.state.SetAnimation(0, "Idle3", false);
 				});
@@ -89,14 +89,14 @@ public class ShamanRunnerScript : MonoBehaviour
 			transform.position = m_FinishPosition.position;
 			transform.localScale = new Vector3(1f, 1f, 1f);
 			m_SkeletonAnimation.state.SetAnimation(0, "Walk", true);
-			speed = Vector2.Distance (transform.localPosition,m_StartPosition.localPosition) / m_Speed;
+			duration = Vector2.Distance (transform.localPosition,m_StartPosition.localPosition) / m_Speed;
 			if (isScale)
 			{
 				transform.localScale = new Vector3(max, max, 1f);
-				transform.DOScaleX (min,speed).SetEase(Ease.Linear);
-				transform.DOScaleY (min,speed).SetEase(Ease.Linear);
+				transform.DOScaleX (min,duration).SetEase(Ease.Linear);
+				transform.DOScaleY (min,duration).SetEase(Ease.Linear);
 			}
-			transform.DOLocalMove(m_StartPosition.localPosition, speed).SetEase(Ease.Linear).OnComplete(()=>
+			transform.DOLocalMove(m_StartPosition.localPosition, duration).SetEase(Ease.Linear).OnComplete(()=>
 			{
 				StartCoroutine(Action(Random.Range(m_MinTimer, m_MaxTimer), !direction));
 			});
