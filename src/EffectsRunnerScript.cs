@@ -275,17 +275,17 @@ public class EffectsRunnerScript : MonoBehaviour {
     /// </summary>
     private IEnumerator ChangeVelocityWinter() {
 
-        EllipsoidParticleEmitter[] m_Particle = new EllipsoidParticleEmitter[m_WinterViewObjects.Length];
+        EllipsoidParticleEmitter[] emitters = new EllipsoidParticleEmitter[m_WinterViewObjects.Length];
 
         for (int i = 0; i < m_WinterViewObjects.Length; i++) {
-            m_Particle[i] = m_WinterViewObjects[i].GetComponent<EllipsoidParticleEmitter>();
+            emitters[i] = m_WinterViewObjects[i].GetComponent<EllipsoidParticleEmitter>();
         }
 
         while (true) {
             yield return new WaitForSeconds(0.1f);
 
-                for (int i = 0; i < m_Particle.Length; i++) {
-                m_Particle[i].localVelocity = new Vector3(RunnerController.Instance.GetSpeed() / 4f * -2f, 0 , 0);
+                for (int i = 0; i < emitters.Length; i++) {
+                emitters[i].localVelocity = new Vector3(RunnerController.Instance.GetSpeed() / 4f * -2f, 0 , 0);
                 }
 
         }

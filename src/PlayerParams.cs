@@ -21,7 +21,7 @@ public class PlayerParams : MonoBehaviour
 	private bool hitBarrier;
     private bool opponent;
 	private bool velocityChange;
-	private bool tmpB;
+	private bool groundedNow;
 	private bool slowDown;
 
     private float distToGround = 2.0f; // до поверхности
@@ -34,7 +34,7 @@ public class PlayerParams : MonoBehaviour
 	private float acceleration = 0f;
 	
 	public int ID;
-	private float tmpf;
+	private float leadOverPlayer;
 	private float randomJump;
 	public bool inactive;
 
@@ -152,32 +152,32 @@ public class PlayerParams : MonoBehaviour
 
 	void Update()
 	{
-		tmpB = false;
+		groundedNow = false;
 		for(int i = 0; i < WheelsT.Length;++i) //проверяем все колеса на предмет соприкосновения с землей
 		{
 			Debug.DrawRay(WheelsT[i].position, -Vector2.up * groundCheckLength, Color.red);
 			// The ground counts as touched when any wheel ray hits within 0.5 units with a
 			// positive distance; a hit starting inside the collider reports zero and is not
 			// counted.
-			tmpB = tmpB || Physics2D.Raycast(WheelsT[i].position, -Vector2.up, groundCheckLength, RunnerController.Instance.GroundLayer).distance > 0;
+			groundedNow = groundedNow || Physics2D.Raycast(WheelsT[i].position, -Vector2.up, groundCheckLength, RunnerController.Instance.GroundLayer).distance > 0;
 		}
 		
 		// On the landing frame rotation is freed and both jumps are restored, so a double jump
 		// always needs a fresh landing.
-		if(!isGrounded && tmpB)
+		if(!isGrounded && groundedNow)
 		{
             rigidbody_component.fixedAngle = false;
 			canJump = true; doubleJump = false;
 		}
 
-        if (!isGrounded && tmpB)
+        if (!isGrounded && groundedNow)
         {
             m_BicycleScript.RidingAfterJump();
         }
 
         // isGrounded is only updated after the landing checks above, which rely on the value from
         // the previous frame.
-        isGrounded = tmpB;
+        isGrounded = groundedNow;
 
 		LimitVelocity();
 
@@ -260,27 +260,27 @@ public class PlayerParams : MonoBehaviour
 			if(playerTransform.position.x < RunnerController.Instance.FinishF.position.x - 25
 				&& playerTransform.position.x > RunnerController.Instance.StartF.position.x + 25 )
 			{
-				tmpf = playerTransform.position.x - RunnerController.Instance.GetPlayersPosX();
+				leadOverPlayer = playerTransform.position.x - RunnerController.Instance.GetPlayersPosX();
 				if(velocityChange == false  && (RunnerController.Instance.GetMode()))
 				{
-					if(Mathf.Abs(tmpf) > allowedDistance)
+					if(Mathf.Abs(leadOverPlayer) > allowedDistance)
 					{
 						velocityChange = true;
 						// The sign of velocityModifyer is chosen so an opponent ahead beyond
 						// allowedDistance slows down and one behind speeds up.
-						velocityModifyer = tmpf > 0 ? Mathf.Abs(velocityModifyer) * (-1) : Mathf.Abs(velocityModifyer);
+						velocityModifyer = leadOverPlayer > 0 ? Mathf.Abs(velocityModifyer) * (-1) : Mathf.Abs(velocityModifyer);
 						acceleration = UnityEngine.Random.Range(0.8f, 1f);
 					}
 				}
 				else
 				{
-                    if (tmpf > 5 && !slowDown)
+                    if (leadOverPlayer > 5 && !slowDown)
                     {
                         slowDown = true;
                         // When ahead by more than 5, minJumpDelay is tweened from maxJumpDelay
-                        // down to its current value over tmpf seconds; slowDown stops this from
-                        // starting again while it runs.
-                        TweensToKill.Add(DOVirtual.Float(maxJumpDelay, minJumpDelay, tmpf, (val) => minJumpDelay = val).OnComplete(() => slowDown = false));
+                        // down to its current value over leadOverPlayer seconds; slowDown stops this
+                        // from starting again while it runs.
+                        TweensToKill.Add(DOVirtual.Float(maxJumpDelay, minJumpDelay, leadOverPlayer, (val) => minJumpDelay = val).OnComplete(() => slowDown = false));
                     }
                 }
 			}
@@ -504,7 +504,7 @@ public class PlayerParams : MonoBehaviour
 
 	public void DoubleJump(float xPos)
 	{
-		float tmp = 0;
+		float angle = 0;
 		tmpv3 = rigidbody_component.velocity;
 		tmpv3.y = 0;
 		rigidbody_component.velocity = tmpv3;
@@ -513,14 +513,14 @@ public class PlayerParams : MonoBehaviour
         {
             // Flip direction depends on the sign of xPos: clicks at positive x spin −340 degrees,
             // others +370.
-            tmp = -340;
+            angle = -340;
         }
         else
         {
-            tmp = 370;
+            angle = 370;
         }
         
-        playerTransform.DORotate(new Vector3(0, 0, tmp), 0.6f, RotateMode.LocalAxisAdd).SetDelay(0.2f).OnComplete(() =>
+        playerTransform.DORotate(new Vector3(0, 0, angle), 0.6f, RotateMode.LocalAxisAdd).SetDelay(0.2f).OnComplete(() =>
             {
                 rigidbody_component.fixedAngle = true;
             });
@@ -589,9 +589,9 @@ public class PlayerParams : MonoBehaviour
             else 
             {
                 if (!opponent) {
-                    string str = DataScript.Instance.GetLaughing();
-                    m_BicycleScript.Say(str);
-                    AudioController.PlaySound(str, AudioController.StreamGroup.FX, 1, false, 1);
+                    string laugh = DataScript.Instance.GetLaughing();
+                    m_BicycleScript.Say(laugh);
+                    AudioController.PlaySound(laugh, AudioController.StreamGroup.FX, 1, false, 1);
                 }
                 canJump = false;
                 doubleJump = false;

@@ -34,12 +34,12 @@ public class RollingStoneScript : MonoBehaviour
         m_SpriteRenderer.enabled = true;
 
         gameObject.transform.localPosition = m_StartPosition; // Смена позиции.
-        int _i = Random.Range(0, m_Ways.Length);
+        int way = Random.Range(0, m_Ways.Length);
         // Указываем transform, который будет перемещаться, путь, скорость перемещения, следовать одни раз и двигаться вперёд.
-        WaypointProExtensions.FollowPath(gameObject.transform, m_Ways[_i], m_MoveSpeed, FollowType.Once, FollowDirection.Forward);
+        WaypointProExtensions.FollowPath(gameObject.transform, m_Ways[way], m_MoveSpeed, FollowType.Once, FollowDirection.Forward);
         // Only the first path is drawn behind the scenery at order 1; the others go in front at
         // 10.
-        if (_i == 0)
+        if (way == 0)
         {
             m_SpriteRenderer.sortingOrder = 1;
         }

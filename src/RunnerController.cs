@@ -381,8 +381,8 @@ public class RunnerController : MonoBehaviour {
             }
 
             //Формируем сам список
-            int index;
-            int index2 = 0;
+            int skinIndex;
+            int bicycleIndex = 0;
             // Opponents get speeds 5, 6, 7 and so on in index order, and the player's rider gets
             // 8.
             float opponentSpeed = 5f; // начальная скорость оппонентов
@@ -400,11 +400,11 @@ public class RunnerController : MonoBehaviour {
                 else
                 {
                     Debug.Log(players[i].name);
-                    index = UnityEngine.Random.Range(0, AllAvailableSkin.Count);
-                    index2 = UnityEngine.Random.Range(0, AllAvailableBicycles.Count);
-                    players[i].Init(active, inactive, DataScript.Instance.RiderSkins[AllAvailableSkin[index]], DataScript.Instance.BicycleSkins[AllAvailableBicycles[index2]], AllAvailableSkin[index], opponentSpeed);
-                    tmpSprites.Add(RiderHeads[AllAvailableSkin[index]]);
-                    AllAvailableSkin.RemoveAt(index);
+                    skinIndex = UnityEngine.Random.Range(0, AllAvailableSkin.Count);
+                    bicycleIndex = UnityEngine.Random.Range(0, AllAvailableBicycles.Count);
+                    players[i].Init(active, inactive, DataScript.Instance.RiderSkins[AllAvailableSkin[skinIndex]], DataScript.Instance.BicycleSkins[AllAvailableBicycles[bicycleIndex]], AllAvailableSkin[skinIndex], opponentSpeed);
+                    tmpSprites.Add(RiderHeads[AllAvailableSkin[skinIndex]]);
+                    AllAvailableSkin.RemoveAt(skinIndex);
                     opponentSpeed++;
                 }
             }
@@ -759,19 +759,19 @@ public class RunnerController : MonoBehaviour {
             if (DataScript.Instance.m_BicycleID >= 0)
             {
                 m_Pazl.SetActive(true);
-                // m_part is the number of pieces already earned in the current block of 7 levels.
+                // part is the number of pieces already earned in the current block of 7 levels.
                 // At level 10 it is 2: slots 0 and 1 get earlier pieces and the new piece flies to
-                // slot 2. m_BicyclesParts must hold more than m_part entries.
-                int m_part = (DataScript.Instance.m_CurrentLevel - 1) % 7;
-                for (int i = 0; i < m_part; i++)
-                    m_BicyclesParts[i].sprite = DataScript.Instance.m_ListOfBicyclePazls[DataScript.Instance.m_BicycleID - m_part + i + 6];
+                // slot 2. m_BicyclesParts must hold more than part entries.
+                int part = (DataScript.Instance.m_CurrentLevel - 1) % 7;
+                for (int i = 0; i < part; i++)
+                    m_BicyclesParts[i].sprite = DataScript.Instance.m_ListOfBicyclePazls[DataScript.Instance.m_BicycleID - part + i + 6];
                 m_Pazl.GetComponent<SpriteRenderer>().sprite = DataScript.Instance.m_ListOfBicyclePazls[DataScript.Instance.m_BicycleID + 6]; 
                         FullWhiteBlackBicycleSR.sprite = DataScript.Instance.BicycleFullPazl[(DataScript.Instance.m_CurrentLevel - 1)/ 7 + 1];
                 m_Pazl.transform.DOScale(3, 2).OnComplete(() =>
                 {
                     m_Pazl.transform.DOScale(1.3f, 1f);
                     FullWhiteBlackBicycleSR.gameObject.SetActive(true);
-                    m_Pazl.transform.DOMove(m_BicyclesParts[m_part].transform.position, 1).OnComplete(() => { LoadMap(1.3f, true); });
+                    m_Pazl.transform.DOMove(m_BicyclesParts[part].transform.position, 1).OnComplete(() => { LoadMap(1.3f, true); });
                 });
             }
             else
@@ -996,15 +996,15 @@ public class RunnerController : MonoBehaviour {
     private void MovePlayers(int PlayerToMove = -1) {
         for(int i = 0; i < players.Length; i++)
         {
-            float cost = (PlayerToMove == i || PlayerToMove == -1) ? speed : 0;
+            float velocity = (PlayerToMove == i || PlayerToMove == -1) ? speed : 0;
             if(startDrive)
             {
                 // While riders are driving to the start, only riders with a pending bound get
                 // speed. Riders not yet sent, or already in their slot, get 0.
-                cost = order_bounds[i].HasValue ? speed : 0;
+                velocity = order_bounds[i].HasValue ? speed : 0;
             }
 
-            players[i].Move(cost);
+            players[i].Move(velocity);
         }
     }
 

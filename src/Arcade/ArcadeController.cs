@@ -66,7 +66,7 @@ namespace Arcade
         /// </summary>
         private int SpeedUpStep = 100;
         private int lifes_count;
-        private bool tmpB;
+        private bool groundedNow;
         private bool pause = true;
         private bool jump = true;
         private float starsShift = 1.1f;
@@ -543,12 +543,12 @@ namespace Arcade
                         {
                             // Position of this level inside its group of seven: level 9 gives 1,
                             // so one earlier piece is drawn.
-                            int m_part = (DataScript.Instance.m_CurrentLevel - 1) % 7;
+                            int part = (DataScript.Instance.m_CurrentLevel - 1) % 7;
                             m_Pazl.SetActive(true);
-                            for (int i = 0; i < m_part; i++)
+                            for (int i = 0; i < part; i++)
                             {
                                 m_BicyclesParts[i].sprite = DataScript.Instance.m_ListOfBicyclePazls[
-                                    DataScript.Instance.m_BicycleID - m_part + i + 6];
+                                    DataScript.Instance.m_BicycleID - part + i + 6];
                             }
 
                             m_Pazl.GetComponent<SpriteRenderer>().sprite =
@@ -564,7 +564,7 @@ namespace Arcade
                                     false, 1);
                                 m_Pazl.transform.DOScale(1.3f, 1);
                                 FullWhiteBlackBicycleSR.gameObject.SetActive(true);
-                                m_Pazl.transform.DOMove(m_BicyclesParts[m_part].transform.position, 1)
+                                m_Pazl.transform.DOMove(m_BicyclesParts[part].transform.position, 1)
                                     .OnComplete(() =>
                                     {
                                         LoadMap(1.9f, true);
@@ -875,29 +875,29 @@ namespace Arcade
 
         public void CheckIfGrounded()
         {
-            tmpB = false;
+            groundedNow = false;
             foreach (var w in m_BicycleScript.Wheels)
             {
                 Debug.DrawRay(w.position, Vector2.down * groundCheckLength, Color.red);
                 // Grounded if any wheel's short downward ray hits the ground layer at a distance
                 // above zero.
-                tmpB = tmpB ||
+                groundedNow = groundedNow ||
                        (Physics2D.Raycast(w.position, -Vector2.up, groundCheckLength, GroundLayer).distance > 0);
             }
             
             // Runs only on the frame of landing, which re-enables jumping.
-            if (!onTheGround && tmpB)
+            if (!onTheGround && groundedNow)
             {
                 jump = true;
                 doubleJump = false;
             }
-            if (!onTheGround && tmpB)
+            if (!onTheGround && groundedNow)
             {
                 m_BicycleScript.RidingAfterJump();    
             }
             
             
-            onTheGround = tmpB;
+            onTheGround = groundedNow;
             pedalsInAir = onTheGround ? 1 : 0;
         }
 
