@@ -76,8 +76,8 @@ public class CloudsControler : MonoBehaviour {
         }
 
         GeneralLight.DOIntensity(Random.Range(0.95f, 1f), Random.Range(4f, 6f));
-        // Takes the 1-based level number into a 0-based world index: with 10 levels per world,
-        // level 11 gives world 1.
+        // Takes the 1-based level number into a 0-based world index: with 7 levels per world,
+        // level 8 gives world 1.
         int levelWorld = (DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld;
         if (levelWorld > 0)
         {

@@ -196,7 +196,7 @@ public class DataScript : MonoBehaviour {
         m_NowLevel = index;
     	// Seven levels to a location: levels 1–7 give 0 and level 8 gives 1. Levels below 1 are
     	// not expected.
-    	m_LocationID = (index - 1) / 7;
+    	m_LocationID = (index - 1) / m_LevelsOnWorld;
     	isCloud = false;
     	for (int j = 0; j < m_LocationWithCloud.Length; j++) {
 			if(m_LocationWithCloud[j] == m_LocationID){

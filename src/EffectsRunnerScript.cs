@@ -31,7 +31,7 @@ public class EffectsRunnerScript : MonoBehaviour {
         // Seven levels per world with levels counted from 1: levels 1 to 7 give world 0, level 8
         // gives world 1, level 35 gives world 4. From level 36 on the default branch sets nothing
         // up and the slot arrays stay null.
-        int worldNumber = (DataScript.Instance.m_NowLevel - 1) / 7;
+        int worldNumber = (DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld;
 
 
         switch (worldNumber) {

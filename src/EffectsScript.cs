@@ -33,7 +33,7 @@ public class EffectsScript : MonoBehaviour
     {
         // Seven levels per world: levels 1 to 7 give 0 (Mountain) and level 8 gives 1 (Desert).
         // Results above 4 set up no effects.
-        int worldNumber = (DataScript.Instance.m_NowLevel - 1) / 7;
+        int worldNumber = (DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld;
         switch (worldNumber)
         {
             case 0:

@@ -320,14 +320,14 @@ public class RunnerController : MonoBehaviour {
         m_Aligments[1].SetAlignment();
         // Each block of 7 levels uses its own 4 background sprites. Levels 1–7 start at 0 and
         // level 8 starts at 4, and every background first shows the block's third sprite.
-        int offset = ((DataScript.Instance.m_NowLevel - 1) / 7) * 4;
+        int offset = ((DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld) * 4;
         for (int i = 0; i< Backgrounds.Length; i++)
             Backgrounds[i].GetComponent<SpriteRenderer>().sprite = m_AllBackgroundSprite[offset+2];
         for (int i = 0; i< BackgroundSprites.Length; i++)
             BackgroundSprites[i] = m_AllBackgroundSprite[i + offset];
 
         // Ground prefabs come in blocks of 9 per 7 levels; level 8 starts at index 9.
-        offset = ((DataScript.Instance.m_NowLevel - 1) / 7) * 9;
+        offset = ((DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld) * 9;
         for (int i = 0; i < GroundItems.Length; i++)
             GroundItems[i] = m_AllGroundItems[i + offset];
 

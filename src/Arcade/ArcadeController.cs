@@ -203,7 +203,7 @@ namespace Arcade
             m_BorderSpriteRenderer.sprite = m_StarBorders[DataScript.Instance.m_LocationID];
 
             // Seven levels share one firework: levels 1 to 7 use index 0, level 8 uses index 1.
-            m_StarFirework = m_StarFireworks[((DataScript.Instance.m_NowLevel - 1) / 7)];
+            m_StarFirework = m_StarFireworks[((DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld)];
             m_StarFirework.gameObject.SetActive(true);
 
             m_StarCounterText.color = DataScript.Instance.m_TextColors[DataScript.Instance.m_LocationID];
@@ -351,7 +351,7 @@ namespace Arcade
             BarrierSpawn(barriers[UnityEngine.Random.Range(0, barriers.Count - 1)][0], screenRightBound + minBarrierInterval);
 
             // Four background sprites per group of seven levels: levels 8 to 14 start at index 4.
-            int n = (DataScript.Instance.m_NowLevel - 1) / 7 * 4;
+            int n = (DataScript.Instance.m_NowLevel - 1) / DataScript.Instance.m_LevelsOnWorld * 4;
 
             for (int i = 0; i < SecondPlanSR.Length; i++)
             {
