@@ -242,7 +242,7 @@ public class PlayerParams : MonoBehaviour
 			// Random jump when the bike is not tilted too far and Time.time modulo randomJump
 			// falls within the first 0.012 seconds of a cycle; randomJump is then reset to 2..5
 			// seconds.
-			if(playerTransform.rotation.z > -190/1000f && (Time.time%randomJump) < 12/1000f )
+			if(playerTransform.rotation.z > -0.19f && (Time.time%randomJump) < 0.012f )
 			{
 				Jump(0);
 				if(UnityEngine.Random.Range(0f, 20f) < 0.5f)
@@ -419,7 +419,7 @@ public class PlayerParams : MonoBehaviour
 			// Opponent force is 1 plus modifier times acceleration, e.g. 1 + 0.2 × 1.5 = 1.3,
 			// which also raises their LimitVelocity cap above the player's.
 			if(opponent)
-				motorForce = 1 + 1*velocityModifyer * acceleration;
+				motorForce = 1 + velocityModifyer * acceleration;
 				
 			if(opponent == false)
 				velocity *= motorForce;
