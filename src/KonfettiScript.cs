@@ -15,9 +15,8 @@ public class KonfettiScript : MonoBehaviour {
 	}
 
 	float maxTimer = 7f;
-	float random;
-	float random1;
-	float random2;
+	float spin;
+	float flashScale;
 	/// <summary>
 	/// Left at zero, so delays fall between 0 and 7 s.
 	/// </summary>
@@ -32,11 +31,10 @@ public class KonfettiScript : MonoBehaviour {
 		color = DataScript.Instance.m_KonfettiColorss [Random.Range(0, DataScript.Instance.m_KonfettiColorss.Length)];
 		m_SpriteRenderer.color = color;
 		color.a = 1f;
-		random = Random.Range(0.2f, 0.8f);
-		random1 = Random.Range(0.4f, 1.1f);
-		random2 = random1 * 1.2f;
+		spin = Random.Range(0.2f, 0.8f);
+		flashScale = Random.Range(0.4f, 1.1f);
 
-		gameObject.transform.DOScale(random1, 0.4f).OnComplete(() =>
+		gameObject.transform.DOScale(flashScale, 0.4f).OnComplete(() =>
 		{
 				gameObject.transform.DOScale(0f, 0.4f).OnComplete(() =>
 					{

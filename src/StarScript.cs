@@ -16,9 +16,8 @@ public class StarScript : MonoBehaviour
     /// Never assigned, so the delay range is 0 to 7 seconds.
     /// </summary>
     private float minTimer;
-    private float random;
-    private float random1;
-    private float random2;
+    private float spin;
+    private float flashScale;
 
     private void Start()
     {
@@ -55,11 +54,10 @@ public class StarScript : MonoBehaviour
         color = Color.white;
         m_SpriteRenderer.color = color;
         color.a = 1;
-        random = Random.Range(0.2f, 0.8f);
-        random1 = Random.Range(0.4f, 1.1f);
-        random2 = random1 * 1.2f;
-        gameObject.transform.DORotate(new Vector3(0, 0, Random.Range(120f, 359f)), 0.8f + random * 3, RotateMode.FastBeyond360);
-        gameObject.transform.DOScale(random1, 0.4f).OnComplete(() =>
+        spin = Random.Range(0.2f, 0.8f);
+        flashScale = Random.Range(0.4f, 1.1f);
+        gameObject.transform.DORotate(new Vector3(0, 0, Random.Range(120f, 359f)), 0.8f + spin * 3, RotateMode.FastBeyond360);
+        gameObject.transform.DOScale(flashScale, 0.4f).OnComplete(() =>
          {
              gameObject.transform.DOScale(0, 0.4f).OnComplete(() =>
              {
