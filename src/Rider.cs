@@ -44,12 +44,12 @@ public class MaterialFadeScript : MonoBehaviour{
 		_materials = this.gameObject.GetComponent<MeshRenderer> ().materials;
 		StartCoroutine (DoFade (true));
 	}
-	IEnumerator DoFade(bool f)
+	IEnumerator DoFade(bool fadeOut)
 	{
 		
 		
-		Debug.Log(f);
-		if (f) {
+		Debug.Log(fadeOut);
+		if (fadeOut) {
 			for (int i = 0; i < _materials.Length; i++) {
 				_materials [i].SetColor ("_Color", new Color (1f, 1f, 1f, 1f));
 				_materials [i].DOColor (Color.clear, 0.4f).SetEase (Ease.Linear);
@@ -61,7 +61,7 @@ public class MaterialFadeScript : MonoBehaviour{
 			}
 		}
 		yield return new WaitForSeconds (0.4f);
-		StartCoroutine (DoFade(!f));
+		StartCoroutine (DoFade(!fadeOut));
 	}
 	void Update(){
 		found = false;

@@ -28,8 +28,8 @@ public class SlotFadeScript : MonoBehaviour {
 	/// Each run starts a fresh copy of itself with the flag flipped, so the fade alternates every
 	/// 0.4 seconds for as long as the object lives.
 	/// </summary>
-	IEnumerator DoFade(bool f){
-		if(f){
+	IEnumerator DoFade(bool fadeOut){
+		if(fadeOut){
 			for (int i = 0; i < m_Slots.Length; i++) {
 				m_Point.DOMoveX(0f, 0.4f).SetEase(Ease.Linear);
 			}
@@ -40,7 +40,7 @@ public class SlotFadeScript : MonoBehaviour {
 			}
 		}
 		yield return new WaitForSeconds(0.4f);
-		StartCoroutine(DoFade(!f));
+		StartCoroutine(DoFade(!fadeOut));
 	}
 
 	// Update is called once per frame
